@@ -1,0 +1,22 @@
+namespace EliteEquipment.Casters
+{
+    /// <summary>The game's own sounds for the caster effects.</summary>
+    public static class CasterSounds
+    {
+        /// <summary>The game clip an effect plays, or empty when it plays none.</summary>
+        public static string For(string effect)
+        {
+            // Keys are the caster effect names. Any other name, such as ee_fx_charge, gets the
+            // empty string and plays no clip.
+            switch (effect)
+            {
+                case "ee_fx_cast": return "sfx_staffspiritcaller_cast";
+                case "ee_fx_mend": return "sfx_Potion_health_Start";
+                case "ee_fx_chant": return "sfx_Potion_stamina_Start";
+                case "ee_fx_bolt_hit": return "sfx_stafffrostorbs_cast";
+                case "ee_fx_charge_ready": return "sfx_stafffrostorbs_shield_spawn";
+                default: return "";
+            }
+        }
+    }
+}

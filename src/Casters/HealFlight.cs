@@ -1,0 +1,60 @@
+using System;
+using UnityEngine;
+
+namespace EliteEquipment.Casters
+{
+  /// <summary>
+  /// A heal bolt that flies to a target and calls the landing action once.
+  /// </summary>
+  public sealed class HealFlight : MonoBehaviour
+  {
+    private const float Speed = 25f;
+    private const float Arrive = 0.3f;
+    private const float MaxSeconds = 3f;
+    private Character target;
+    private Action<Character> land;
+    private float started;
+
+    public static void Launch(Vector3 from, Character target, Action<Character> land)
+    {
+      GameObject gameObject = new GameObject("EE_HealFlight");
+      gameObject.transform.position = from;
+      HealFlight healFlight = gameObject.AddComponent<HealFlight>();
+      healFlight.target = target;
+      healFlight.land = land;
+      healFlight.started = Time.time;
+      LocalEffects.LocalEffect.Attach(CasterFx.Prepared("ee_fx_mendbolt"), gameObject.transform, from, true, 1f);
+    }
+
+    private void Update()
+    {
+      // It lands early after 3 seconds or when the target is lost. The action then gets null for a
+      // dead or destroyed target.
+      if ((UnityEngine.Object) this.target == (UnityEngine.Object) null || this.target.IsDead() || ((double) Time.time - (double) this.started > 3.0))
+      {
+        this.Land(!((UnityEngine.Object) this.target != (UnityEngine.Object) null) || this.target.IsDead() ? (Character) null : this.target);
+      }
+      else
+      {
+        Vector3 centerPoint = this.target.GetCenterPoint();
+        this.transform.position = Vector3.MoveTowards(this.transform.position, centerPoint, 25f * Time.deltaTime);
+        // 0.09 is 0.3 squared, the arrival radius.
+        if ((double) (centerPoint - this.transform.position).sqrMagnitude > 0.0900000035762787)
+          return;
+        this.Land(this.target);
+      }
+    }
+
+    private void Land(Character at)
+    {
+      Action<Character> callback = this.land;
+      // The action is cleared before calling, so the landing runs at most once even if Update
+      // fires again.
+      this.land = (Action<Character>) null;
+      UnityEngine.Object.Destroy((UnityEngine.Object) this.gameObject);
+      if (callback == null)
+        return;
+      CasterSafe.Run("heal landing", (Action) (() => callback(at)));
+    }
+  }
+}
