@@ -29,6 +29,7 @@ public static class WeaponSets
     private static WeaponSet Held(string asset, string game, string look, string part,
         string beside, HitData.DamageTypes damage, params RecipePart[] cost) => new()
     {
+        Kind = WeaponKind.Handed,
         Prefab = "EE_" + asset["ee_".Length..],
         Asset = asset,
         Base = game,
@@ -50,7 +51,7 @@ public static class WeaponSets
     private static WeaponSet Dual(string tier, string look, string part,
         string beside, HitData.DamageTypes damage, params RecipePart[] cost)
     {
-        // Dual axes copy AxeBerzerkr; the kind is set after Held, which leaves it at its default
+        // Dual axes copy AxeBerzerkr; the kind is set after Held, which makes it one-handed
         var set = Held("ee_dualaxes_" + Key(tier), "AxeBerzerkr", look, part, beside, damage, cost);
         set.Kind = WeaponKind.Dual;
         return set;
