@@ -26,8 +26,8 @@ public static partial class GameContent
         ("Bow Fire", "bow_fire", 0, "attack", 1f),
         ("Dodge", "dodge", 0, "dodge", 0.8f),
         ("None", "None", 1, "", 1f),
-        ("Charge Staff Start Charge", "staff_charge_start", 1, "", 0.6f),
-        ("Charge Staff Loop", "staff_charge_loop", 1, "", 1f),
+        ("Charge Staff Start Charge", "staff_charge_start", 1, "attack", 0.6f),
+        ("Charge Staff Loop", "staff_charge_loop", 1, "attack", 1f),
         ("Charge Staff Attack 2", "staff_charge_attack", 1, "attack", 5.2f),
     ];
 

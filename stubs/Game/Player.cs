@@ -101,8 +101,8 @@ public partial class Player : Humanoid
         animator.AddState(0, "dodge", "dodge", 0.8f);
         animator.AddLayer("upperbody");
         animator.AddState(1, "None");
-        animator.AddState(1, "staff_charge_start", "", 0.6f);
-        animator.AddState(1, "staff_charge_loop", "", 1f);
+        animator.AddState(1, "staff_charge_start", "attack", 0.6f);
+        animator.AddState(1, "staff_charge_loop", "attack", 1f);
         animator.AddState(1, "staff_charge_attack", "attack", 5.2f);
     }
 
@@ -113,7 +113,8 @@ public partial class Player : Humanoid
 
     protected override void Tick(float dt)
     {
-        if (this == m_localPlayer && m_takeInput && !IsDead()) ReadInput();
+        // The controls reach a dead player too; its own methods refuse what the dead cannot do.
+        if (this == m_localPlayer && m_takeInput) ReadInput();
         UpdateFood(dt);
         UpdateStats(dt);
         if (m_minorActionTimer > 0f) m_minorActionTimer -= dt;
