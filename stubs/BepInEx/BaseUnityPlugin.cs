@@ -18,7 +18,7 @@ public abstract class BaseUnityPlugin : MonoBehaviour
     {
         var meta = (BepInPlugin)Attribute.GetCustomAttribute(GetType(), typeof(BepInPlugin))
                    ?? throw new InvalidOperationException($"{GetType()} has no BepInPlugin attribute");
-        Info = new PluginInfo(meta, this);
+        Info = new PluginInfo(meta);
         Logger = new ManualLogSource(meta.Name);
         Config = new ConfigFile(Path.Combine(Paths.ConfigPath, meta.GUID + ".cfg"), true, meta);
     }
@@ -42,11 +42,9 @@ public class BepInDependency(string guid, BepInDependency.DependencyFlags flags 
     public DependencyFlags Flags { get; } = flags;
 }
 
-public class PluginInfo(BepInPlugin metadata, BaseUnityPlugin instance)
+public class PluginInfo(BepInPlugin metadata)
 {
     public BepInPlugin Metadata { get; } = metadata;
-    public BaseUnityPlugin Instance { get; } = instance;
-    public override string ToString() => $"{Metadata.Name} {Metadata.Version}";
 }
 
 public static class Paths

@@ -23,11 +23,6 @@ public class ConfigDescription(string description)
     public string Description { get; } = description ?? "";
 }
 
-public sealed class SettingChangedEventArgs(ConfigEntryBase changedSetting) : EventArgs
-{
-    public ConfigEntryBase ChangedSetting { get; } = changedSetting;
-}
-
 public abstract class ConfigEntryBase(ConfigFile file, ConfigDefinition definition, Type type, object defaultValue, ConfigDescription description)
 {
     public ConfigFile ConfigFile { get; } = file;
@@ -70,7 +65,7 @@ public sealed class ConfigEntry<T> : ConfigEntryBase
             if (EqualityComparer<T>.Default.Equals(this.value, value)) return;
             this.value = value;
             SettingChanged?.Invoke(this, EventArgs.Empty);
-            ConfigFile.OnSettingChanged(this);
+            ConfigFile.OnSettingChanged();
         }
     }
 
@@ -87,7 +82,6 @@ public class ConfigFile
 
     public string ConfigFilePath { get; }
     public bool SaveOnConfigSet { get; set; } = true;
-    public event EventHandler<SettingChangedEventArgs> SettingChanged;
 
     public ConfigFile(string configPath, bool saveOnInit, BepInPlugin ownerMetadata = null)
     {
@@ -96,8 +90,6 @@ public class ConfigFile
         if (File.Exists(ConfigFilePath)) Reload();
         else if (saveOnInit) Save();
     }
-
-    public ConfigEntryBase this[string section, string key] => entries.GetValueOrDefault(new ConfigDefinition(section, key));
 
     public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, string description) =>
         Bind(new ConfigDefinition(section, key), defaultValue, new ConfigDescription(description));
@@ -161,10 +153,9 @@ public class ConfigFile
         File.WriteAllText(ConfigFilePath, text.ToString());
     }
 
-    internal void OnSettingChanged(ConfigEntryBase entry)
+    internal void OnSettingChanged()
     {
         if (SaveOnConfigSet && !reloading) Save();
-        SettingChanged?.Invoke(this, new SettingChangedEventArgs(entry));
     }
 
     // A value the entry's type cannot read is left at the entry's current value

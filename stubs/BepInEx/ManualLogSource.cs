@@ -11,7 +11,6 @@ public class ManualLogSource(string sourceName)
     public void LogWarning(object data) => Log("Warning", data);
     public void LogError(object data) => Log("Error", data);
     public void LogDebug(object data) => Log("Debug", data);
-    public void LogMessage(object data) => Log("Message", data);
 
     private void Log(string level, object data) => Console.Out.WriteLine($"[{level,-7}:{SourceName}] {data}");
 }

@@ -8,7 +8,7 @@ using Object = UnityEngine.Object;
 [Serializable]
 public partial class Attack
 {
-    public enum AttackType { Horizontal, Vertical, Projectile, None, Area, TriggerProjectile }
+    public enum AttackType { Horizontal, Projectile, None }
 
     public Character m_character;
     public ItemDrop.ItemData m_weapon;
@@ -113,8 +113,6 @@ public partial class Attack
 
     public bool IsDone() => !m_started || m_done;
 
-    public void Stop() => m_done = true;
-
     public void Update(float dt)
     {
         if (IsDone()) return;
@@ -142,8 +140,7 @@ public partial class Attack
         switch (m_attackType)
         {
             case AttackType.None: DoNonAttack(); break;
-            case AttackType.Projectile:
-            case AttackType.TriggerProjectile: ProjectileAttackTriggered(); break;
+            case AttackType.Projectile: ProjectileAttackTriggered(); break;
             default: DoMeleeAttack(); break;
         }
     }

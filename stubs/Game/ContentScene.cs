@@ -8,7 +8,6 @@ public static partial class GameContent
     public static readonly List<GameObject> Items = new();
     public static readonly List<GameObject> ScenePrefabs = new();
     public static readonly List<Recipe> Recipes = new();
-    public static readonly List<StatusEffect> StatusEffects = new();
     public static Transform Holder { get; private set; }
     public static Matrix4x4[] Bindposes { get; private set; }
     public static Transform[] PlayerBones { get; private set; }
@@ -52,9 +51,6 @@ public static partial class GameContent
         Register(Creature("Eikthyr", 120, 2.5f, "DeerHide", "LeatherScraps"));
         Register(Creature("Wolf", 60, 0.8f, "WolfPelt", "WolfFang"));
         foreach (var sound in Sounds) Register(Effect(sound, 1.5f));
-        Register(Effect("vfx_HitSparks", 1f));
-        StatusEffects.Add(Status("Rested", 300));
-        StatusEffects.Add(Status("Wet", 60));
     }
 
     public static GameObject Get(string name) => byName.TryGetValue(name, out var go) ? go : null;
@@ -194,17 +190,6 @@ public static partial class GameContent
         go.AddComponent<TimedDestruction>().m_timeout = seconds;
         Child(go.transform, "particles").AddComponent<ParticleSystem>();
         return go;
-    }
-
-    private static StatusEffect Status(string name, float ttl)
-    {
-        var se = ScriptableObject.CreateInstance<StatusEffect>();
-        se.name = name;
-        se.m_name = "$se_" + name.ToLowerInvariant();
-        se.m_tooltip = se.m_name + "_tooltip";
-        se.m_icon = Sprite.Create(name.ToLowerInvariant() + "_icon");
-        se.m_ttl = ttl;
-        return se;
     }
 
     // A creature: body, collider on the character layer, drops.

@@ -95,7 +95,6 @@ public static partial class GameContent
         Words("Text", button.transform, 160, 36, 18).text = "$inventory_craftbutton";
         gui.m_craftButton = button;
         gui.m_recipeElementPrefab = RecipeElement;
-        Ui("RecipeList", crafting, 300, 480, -120, -20);
         return gui;
     }
 }

@@ -28,7 +28,6 @@ public static class GameWorld
         {
             db.m_items = new List<GameObject>(GameContent.Items);
             db.m_recipes = new List<Recipe>(GameContent.Recipes);
-            db.m_StatusEffects = new List<StatusEffect>(GameContent.StatusEffects);
         });
         Wake<ZNetScene>("ZNetScene", scene => scene.m_prefabs = new List<GameObject>(GameContent.ScenePrefabs));
         Localization.instance.SetLanguage("English");

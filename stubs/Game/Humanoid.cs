@@ -10,8 +10,6 @@ public partial class Humanoid : Character
     public ItemDrop.ItemData m_helmetItem;
     public ItemDrop.ItemData m_chestItem;
     public ItemDrop.ItemData m_legItem;
-    public ItemDrop.ItemData m_shoulderItem;
-    public ItemDrop.ItemData m_utilityItem;
     [System.NonSerialized] public Inventory m_inventory;
     [System.NonSerialized] public Attack m_currentAttack;
     [System.NonSerialized] public Attack m_previousAttack;
@@ -34,7 +32,7 @@ public partial class Humanoid : Character
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public bool IsItemEquiped(ItemDrop.ItemData item) => item != null && (item == m_rightItem || item == m_leftItem
-        || item == m_helmetItem || item == m_chestItem || item == m_legItem || item == m_shoulderItem || item == m_utilityItem);
+        || item == m_helmetItem || item == m_chestItem || item == m_legItem);
 
     public bool IsBlocking() => m_blocking;
 
@@ -46,10 +44,8 @@ public partial class Humanoid : Character
         switch (item.m_shared.m_itemType)
         {
             case ItemDrop.ItemData.ItemType.OneHandedWeapon:
-            case ItemDrop.ItemData.ItemType.Torch:
                 if (m_rightItem != null) UnequipItem(m_rightItem, triggerEquipEffects);
-                if (m_leftItem != null && m_leftItem.m_shared.m_itemType is ItemDrop.ItemData.ItemType.Bow
-                    or ItemDrop.ItemData.ItemType.TwoHandedWeaponLeft) UnequipItem(m_leftItem, triggerEquipEffects);
+                if (m_leftItem != null && m_leftItem.m_shared.m_itemType is ItemDrop.ItemData.ItemType.Bow) UnequipItem(m_leftItem, triggerEquipEffects);
                 m_rightItem = item;
                 break;
             case ItemDrop.ItemData.ItemType.TwoHandedWeapon:
@@ -58,7 +54,6 @@ public partial class Humanoid : Character
                 m_rightItem = item;
                 break;
             case ItemDrop.ItemData.ItemType.Bow:
-            case ItemDrop.ItemData.ItemType.TwoHandedWeaponLeft:
                 UnequipItem(m_rightItem, triggerEquipEffects);
                 UnequipItem(m_leftItem, triggerEquipEffects);
                 m_leftItem = item;
@@ -72,8 +67,6 @@ public partial class Humanoid : Character
             case ItemDrop.ItemData.ItemType.Helmet: UnequipItem(m_helmetItem, triggerEquipEffects); m_helmetItem = item; break;
             case ItemDrop.ItemData.ItemType.Chest: UnequipItem(m_chestItem, triggerEquipEffects); m_chestItem = item; break;
             case ItemDrop.ItemData.ItemType.Legs: UnequipItem(m_legItem, triggerEquipEffects); m_legItem = item; break;
-            case ItemDrop.ItemData.ItemType.Shoulder: UnequipItem(m_shoulderItem, triggerEquipEffects); m_shoulderItem = item; break;
-            case ItemDrop.ItemData.ItemType.Utility: UnequipItem(m_utilityItem, triggerEquipEffects); m_utilityItem = item; break;
             default: return false;
         }
         item.m_equipped = true;
@@ -90,22 +83,20 @@ public partial class Humanoid : Character
         if (m_helmetItem == item) m_helmetItem = null;
         if (m_chestItem == item) m_chestItem = null;
         if (m_legItem == item) m_legItem = null;
-        if (m_shoulderItem == item) m_shoulderItem = null;
-        if (m_utilityItem == item) m_utilityItem = null;
         item.m_equipped = false;
         UpdateEquipEffects();
     }
 
     public void UnequipAllItems()
     {
-        foreach (var item in new[] { m_rightItem, m_leftItem, m_helmetItem, m_chestItem, m_legItem, m_shoulderItem, m_utilityItem })
+        foreach (var item in new[] { m_rightItem, m_leftItem, m_helmetItem, m_chestItem, m_legItem })
             UnequipItem(item, false);
     }
 
     public List<ItemDrop.ItemData> GetWornItems()
     {
         var worn = new List<ItemDrop.ItemData>();
-        foreach (var item in new[] { m_rightItem, m_leftItem, m_helmetItem, m_chestItem, m_legItem, m_shoulderItem, m_utilityItem })
+        foreach (var item in new[] { m_rightItem, m_leftItem, m_helmetItem, m_chestItem, m_legItem })
             if (item != null) worn.Add(item);
         return worn;
     }

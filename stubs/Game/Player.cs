@@ -52,7 +52,6 @@ public partial class Player : Humanoid
     [NonSerialized] public bool m_dodgeInvincibleCached;
     [NonSerialized] public float m_minorActionTimer;
     [NonSerialized] public bool m_attached;
-    [NonSerialized] public string m_lastMessage;
 
     // The person's input, read each frame for the local player (m_takeInput): hold a button by leaving it true.
     public bool m_takeInput = true;
@@ -248,9 +247,6 @@ public partial class Player : Humanoid
         if (m_nview != null && m_nview.IsValid()) m_nview.GetZDO()?.Set(ZDOVars.s_dodgeinv, m_dodgeInvincible);
     }
 
-    public float GetStamina() => m_stamina;
-    public float GetEitr() => m_eitr;
-
     public float GetMaxStamina()
     {
         GetTotalFoodValue(out _, out float stamina, out _);
@@ -287,7 +283,6 @@ public partial class Player : Humanoid
     }
 
     public override void AddStamina(float amount) => m_stamina = Mathf.Min(GetMaxStamina(), m_stamina + amount);
-    public void AddEitr(float amount) => m_eitr = Mathf.Min(GetMaxEitr(), m_eitr + amount);
 
     // Regeneration after a short pause from the last use, capped by what the foods (and gear) allow.
     private void UpdateStats(float dt)
@@ -367,7 +362,6 @@ public partial class Player : Humanoid
 
     public void Message(MessageHud.MessageType type, string text)
     {
-        m_lastMessage = text;
         if (this == m_localPlayer) MessageHud.instance?.ShowMessage(type, text);
     }
 }

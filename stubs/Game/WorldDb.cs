@@ -72,15 +72,6 @@ public partial class ObjectDB : MonoBehaviour
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public Recipe GetRecipe(ItemDrop.ItemData item)
-    {
-        foreach (Recipe recipe in m_recipes)
-            if (recipe != null && recipe.m_item != null && recipe.m_item.m_itemData.m_shared.m_name == item.m_shared.m_name)
-                return recipe;
-        return null;
-    }
-
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public StatusEffect GetStatusEffect(int nameHash) =>
         m_StatusEffects.Find(se => se != null && se.NameHash() == nameHash);
 }
@@ -159,9 +150,6 @@ public partial class Piece
         public int m_amountPerLevel = 1;
         public bool m_recover = true;
         public bool m_upgraderResource;
-
-        // Crafting (quality 1) costs m_amount; each upgrade to a higher quality costs the per-level amount.
-        public int GetAmount(int qualityLevel) => qualityLevel <= 1 ? m_amount : (qualityLevel - 1) * m_amountPerLevel;
     }
 }
 
@@ -198,15 +186,5 @@ public partial class CharacterDrop : MonoBehaviour
             if (amount > 0) list.Add(new KeyValuePair<GameObject, int>(drop.m_prefab, amount));
         }
         return list;
-    }
-
-    // The creature died: its drops are spawned around where it fell.
-    public List<GameObject> OnDeath()
-    {
-        var spawned = new List<GameObject>();
-        foreach (var drop in GenerateDropList())
-            for (int i = 0; i < drop.Value; i++)
-                spawned.Add(Instantiate(drop.Key, transform.position + new Vector3(0.3f * i, 0.5f, 0f), Quaternion.identity));
-        return spawned;
     }
 }

@@ -23,19 +23,17 @@ public partial class ItemDrop : MonoBehaviour
     [Serializable]
     public partial class ItemData
     {
-        public enum HelmetHairType { Default, Hidden, HiddenHood, HiddenHat, HiddenScarf }
+        public enum HelmetHairType { Default, HiddenHood, HiddenHat, HiddenScarf }
 
         public enum ItemType
         {
-            None, Material, Consumable, OneHandedWeapon, Bow, Shield, Helmet, Chest, Ammo, Customization, Legs,
-            Hands, Trophy, TwoHandedWeapon, Torch, Misc, Shoulder, Utility, Tool, Attach_Atgeir, TwoHandedWeaponLeft
+            Material, Consumable, OneHandedWeapon, Bow, Shield, Helmet, Chest, Legs, TwoHandedWeapon, Misc
         }
 
         public SharedData m_shared = new SharedData();
         public int m_stack = 1;
         public float m_durability = 100f;
         public int m_quality = 1;
-        public int m_variant;
         public bool m_equipped;
         public Dictionary<string, string> m_customData = new Dictionary<string, string>();
         public GameObject m_dropPrefab;
@@ -47,15 +45,6 @@ public partial class ItemDrop : MonoBehaviour
             copy.m_customData = new Dictionary<string, string>(m_customData ?? new Dictionary<string, string>());
             return copy;
         }
-
-        public bool IsWeapon() => m_shared.m_itemType is ItemType.OneHandedWeapon or ItemType.TwoHandedWeapon
-            or ItemType.TwoHandedWeaponLeft or ItemType.Bow or ItemType.Torch or ItemType.Tool;
-
-        public bool IsEquipable() => IsWeapon() || m_shared.m_itemType is ItemType.Shield or ItemType.Helmet
-            or ItemType.Chest or ItemType.Legs or ItemType.Shoulder or ItemType.Utility or ItemType.Ammo;
-
-        public Sprite GetIcon() => m_shared.m_icons != null && m_shared.m_icons.Length > 0
-            ? m_shared.m_icons[Mathf.Clamp(m_variant, 0, m_shared.m_icons.Length - 1)] : null;
 
         public float GetMaxDurability(int quality) => m_shared.m_maxDurability + Mathf.Max(0, quality - 1) * m_shared.m_durabilityPerLevel;
         public float GetArmor(int quality) => m_shared.m_armor + Mathf.Max(0, quality - 1) * m_shared.m_armorPerLevel;
@@ -163,14 +152,6 @@ public partial class Inventory
     }
 
     public List<ItemDrop.ItemData> GetAllItems() => m_inventory;
-    public bool ContainsItem(ItemDrop.ItemData item) => m_inventory.Contains(item);
-
-    public int CountItems(string name)
-    {
-        int count = 0;
-        foreach (ItemDrop.ItemData item in m_inventory) if (item.m_shared.m_name == name) count += item.m_stack;
-        return count;
-    }
 
     // Stacks onto a same-named stack with room, else takes a slot; false when full.
     public bool AddItem(ItemDrop.ItemData item)
@@ -222,23 +203,23 @@ public partial class HitData
     [Serializable]
     public partial struct DamageTypes
     {
-        public float m_damage, m_blunt, m_slash, m_pierce, m_chop, m_pickaxe, m_fire, m_frost, m_lightning, m_poison, m_spirit;
+        public float m_damage, m_blunt, m_slash, m_pierce, m_chop, m_fire, m_frost, m_lightning, m_poison, m_spirit;
 
-        // Chop and pickaxe only fell trees and break rocks; they hurt no one.
+        // Chop only fells trees; it hurts no one.
         public float GetTotalDamage() => m_damage + m_blunt + m_slash + m_pierce + m_fire + m_frost + m_lightning + m_poison + m_spirit;
         public DamageTypes Clone() => this;
 
         public void Modify(float multiplier)
         {
             m_damage *= multiplier; m_blunt *= multiplier; m_slash *= multiplier; m_pierce *= multiplier;
-            m_chop *= multiplier; m_pickaxe *= multiplier; m_fire *= multiplier; m_frost *= multiplier;
+            m_chop *= multiplier; m_fire *= multiplier; m_frost *= multiplier;
             m_lightning *= multiplier; m_poison *= multiplier; m_spirit *= multiplier;
         }
 
         public void Add(DamageTypes other, int multiplier = 1)
         {
             m_damage += other.m_damage * multiplier; m_blunt += other.m_blunt * multiplier; m_slash += other.m_slash * multiplier;
-            m_pierce += other.m_pierce * multiplier; m_chop += other.m_chop * multiplier; m_pickaxe += other.m_pickaxe * multiplier;
+            m_pierce += other.m_pierce * multiplier; m_chop += other.m_chop * multiplier;
             m_fire += other.m_fire * multiplier; m_frost += other.m_frost * multiplier; m_lightning += other.m_lightning * multiplier;
             m_poison += other.m_poison * multiplier; m_spirit += other.m_spirit * multiplier;
         }
@@ -251,7 +232,7 @@ public partial class HitData
         public DamageModifier m_modifier;
     }
 
-    public enum DamageType { Damage, Blunt, Slash, Pierce, Chop, Pickaxe, Fire, Frost, Lightning, Poison, Spirit }
+    public enum DamageType { Blunt, Slash, Pierce, Fire, Frost, Lightning, Poison, Spirit }
     public enum DamageModifier { Normal, Resistant, Weak, Immune, Ignore, VeryResistant, VeryWeak }
 
     public DamageTypes m_damage;
@@ -260,14 +241,6 @@ public partial class HitData
     public float m_pushForce;
     public Skills.SkillType m_skill;
     public ZDOID m_attacker = ZDOID.None;
-
-    public float GetTotalDamage() => m_damage.GetTotalDamage();
-
-    public Character GetAttacker()
-    {
-        GameObject go = m_attacker.IsNone() || ZNetScene.instance == null ? null : ZNetScene.instance.FindInstance(m_attacker);
-        return go != null ? go.GetComponent<Character>() : null;
-    }
 }
 
 [Serializable]
@@ -282,8 +255,6 @@ public partial class EffectList
     }
 
     public EffectData[] m_effectPrefabs = new EffectData[0];
-
-    public bool HasEffects() => Array.Exists(m_effectPrefabs, e => e != null && e.m_enabled && e.m_prefab != null);
 
     // Spawns each enabled effect there; attached ones ride on the parent.
     public GameObject[] Create(Vector3 basePos, Quaternion baseRot, Transform baseParent = null, float scale = 1f)

@@ -20,7 +20,6 @@ public partial class ZNet : MonoBehaviour
     public partial struct PlayerInfo
     {
         public string m_name;
-        public long m_userInfo;
         public ZDOID m_characterID;
     }
 
@@ -31,7 +30,6 @@ public partial class ZNet : MonoBehaviour
     private static readonly DateTime Epoch = new DateTime(2025, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
     public bool m_isServer = true;
-    public string m_playerName = "";
     [NonSerialized] public List<ZNetPeer> m_peers = new List<ZNetPeer>();
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -53,11 +51,8 @@ public partial class ZNet : MonoBehaviour
 
     public static long GetUID() => s_uid;
     public bool IsServer() => m_isServer;
-    // A server with no graphics device is a dedicated one.
-    public bool IsDedicated() => m_isServer && Application.isBatchMode;
     public DateTime GetTime() => Epoch + TimeSpan.FromSeconds(Time.time);
     public List<ZNetPeer> GetPeers() => m_peers;
-    public ZNetPeer GetServerPeer() => m_isServer ? null : m_peers.Find(p => p.m_server);
 
     public void AddPeer(ZNetPeer peer) => OnNewConnection(peer);
 
@@ -82,10 +77,10 @@ public partial class ZNet : MonoBehaviour
         var list = new List<PlayerInfo>();
         Player local = Player.m_localPlayer;
         if (local != null)
-            list.Add(new PlayerInfo { m_name = local.name, m_userInfo = s_uid, m_characterID = local.GetZDOID() });
+            list.Add(new PlayerInfo { m_name = local.name, m_characterID = local.GetZDOID() });
         foreach (ZNetPeer peer in m_peers)
             if (!peer.m_characterID.IsNone())
-                list.Add(new PlayerInfo { m_name = peer.m_playerName, m_userInfo = peer.m_uid, m_characterID = peer.m_characterID });
+                list.Add(new PlayerInfo { m_name = peer.m_playerName, m_characterID = peer.m_characterID });
         return list;
     }
 }
@@ -95,7 +90,6 @@ public partial class ZRoutedRpc
     public partial class Call
     {
         public long m_target;
-        public long m_sender;
         public string m_method;
         public object[] m_parameters;
     }
@@ -106,13 +100,9 @@ public partial class ZRoutedRpc
     public readonly List<Call> m_kept = new List<Call>();
     private readonly Dictionary<string, Delegate> m_handlers = new Dictionary<string, Delegate>();
 
-    public void Register(string name, Action<long> handler) => m_handlers[name] = handler;
     public void Register<T1>(string name, Action<long, T1> handler) => m_handlers[name] = handler;
     public void Register<T1, T2>(string name, Action<long, T1, T2> handler) => m_handlers[name] = handler;
-    public void Register<T1, T2, T3>(string name, Action<long, T1, T2, T3> handler) => m_handlers[name] = handler;
     public void Register<T1, T2, T3, T4>(string name, Action<long, T1, T2, T3, T4> handler) => m_handlers[name] = handler;
-
-    public void InvokeRoutedRPC(string method, params object[] parameters) => InvokeRoutedRPC(Everybody, method, parameters);
 
     // A call for this peer runs at once; a call for another peer (or each peer, for everybody) is kept.
     public void InvokeRoutedRPC(long targetPeerID, string method, params object[] parameters)
@@ -124,7 +114,7 @@ public partial class ZRoutedRpc
         IEnumerable<long> targets = targetPeerID != Everybody ? new[] { targetPeerID }
             : ZNet.instance != null ? ZNet.instance.GetPeers().Select(p => p.m_uid) : Enumerable.Empty<long>();
         foreach (long target in targets)
-            m_kept.Add(new Call { m_target = target, m_sender = self, m_method = method, m_parameters = parameters });
+            m_kept.Add(new Call { m_target = target, m_method = method, m_parameters = parameters });
     }
 
     // Runs this peer's handler for a call from sender; an unknown method is ignored, as the game does.
@@ -179,7 +169,6 @@ public static partial class ZDOVars
 {
     public static int s_dodgeinv = "dodgeinv".GetStableHashCode();
     public static int s_scaleHash = "scale".GetStableHashCode();
-    public static int s_health = "health".GetStableHashCode();
 }
 
 public partial class ZDO
@@ -203,19 +192,13 @@ public partial class ZDO
     public void SetPosition(Vector3 position) => m_position = position;
 
     public void Set(int key, bool value) => m_values[key] = value;
-    public void Set(int key, int value) => m_values[key] = value;
     public void Set(int key, float value) => m_values[key] = value;
     public void Set(int key, long value) => m_values[key] = value;
     public void Set(int key, Vector3 value) => m_values[key] = value;
-    public void Set(int key, string value) => m_values[key] = value;
 
     private T Get<T>(int key, T fallback) => m_values.TryGetValue(key, out object v) && v is T t ? t : fallback;
     public bool GetBool(int key, bool fallback = false) => Get(key, fallback);
-    public int GetInt(int key, int fallback = 0) => Get(key, fallback);
-    public float GetFloat(int key, float fallback = 0f) => Get(key, fallback);
     public long GetLong(int key, long fallback = 0L) => Get(key, fallback);
-    public Vector3 GetVec3(int key, Vector3 fallback) => Get(key, fallback);
-    public string GetString(int key, string fallback = "") => Get(key, fallback);
 }
 
 public partial class ZDOMan
@@ -235,7 +218,6 @@ public partial class ZDOMan
 
     public ZDO GetZDO(ZDOID id) => id.IsNone() ? null : m_objects.TryGetValue(id, out ZDO zdo) ? zdo : null;
     public void DestroyZDO(ZDO zdo) => m_objects.Remove(zdo.m_uid);
-    public int Count => m_objects.Count;
 }
 
 public partial class ZNetView : MonoBehaviour
@@ -292,8 +274,6 @@ public partial class ZSyncAnimation : MonoBehaviour
         Anim?.SetFloat(hash, value);
         Zdo?.Set(hash, value);
     }
-
-    public void SetFloat(string name, float value) => SetFloat(GetHash(name), value);
 
     public void SetBool(int hash, bool value)
     {

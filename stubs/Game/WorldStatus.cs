@@ -27,11 +27,8 @@ public partial class StatusEffect : ScriptableObject
     public virtual void UpdateStatusEffect(float dt) => m_time += dt;
     public virtual bool IsDone() => m_ttl > 0f && m_time >= m_ttl;
     public void ResetTime() => m_time = 0f;
-    public float GetRemaningTime() => m_ttl > 0f ? Mathf.Max(0f, m_ttl - m_time) : 0f;
 
-    public virtual void ModifyHealthRegen(ref float regenMultiplier) { }
     public virtual void ModifySpeed(float baseSpeed, ref float speed) { }
-    public virtual void ModifyRunStaminaDrain(float baseDrain, ref float drain) { }
     public virtual void ModifySkillLevel(Skills.SkillType skill, ref float level) { }
     public virtual void ModifyDamageMods(List<HitData.DamageModPair> mods) { }
 }
@@ -53,9 +50,7 @@ public partial class SE_Stats : StatusEffect
         if (m_staminaUpFront > 0f && character != null) character.AddStamina(m_staminaUpFront);
     }
 
-    public override void ModifyHealthRegen(ref float regenMultiplier) => regenMultiplier *= m_healthRegenMultiplier;
     public override void ModifySpeed(float baseSpeed, ref float speed) => speed += baseSpeed * m_speedModifier;
-    public override void ModifyRunStaminaDrain(float baseDrain, ref float drain) => drain += baseDrain * m_runStaminaDrainModifier;
     public override void ModifyDamageMods(List<HitData.DamageModPair> mods) => mods.AddRange(m_mods);
 
     public override void ModifySkillLevel(Skills.SkillType skill, ref float level)
@@ -69,8 +64,6 @@ public partial class SEMan
     public Character m_character;
     public readonly List<StatusEffect> m_statusEffects = new List<StatusEffect>();
 
-    public SEMan() { }
-    public SEMan(Character character) => m_character = character;
     public SEMan(Character character, ZNetView nview) => m_character = character;
 
     public List<StatusEffect> GetStatusEffects() => m_statusEffects;
@@ -113,17 +106,13 @@ public partial class SEMan
         return had != null && m_statusEffects.Remove(had);
     }
 
-    public void RemoveAllStatusEffects() => m_statusEffects.Clear();
-
     public void Update(float dt)
     {
         foreach (StatusEffect se in m_statusEffects.ToArray()) se.UpdateStatusEffect(dt);
         m_statusEffects.RemoveAll(se => se == null || se.IsDone());
     }
 
-    public void ModifyHealthRegen(ref float regenMultiplier) { foreach (var se in m_statusEffects) se.ModifyHealthRegen(ref regenMultiplier); }
     public void ModifySpeed(float baseSpeed, ref float speed) { foreach (var se in m_statusEffects) se.ModifySpeed(baseSpeed, ref speed); }
-    public void ModifyRunStaminaDrain(float baseDrain, ref float drain) { foreach (var se in m_statusEffects) se.ModifyRunStaminaDrain(baseDrain, ref drain); }
     public void ModifySkillLevel(Skills.SkillType skill, ref float level) { foreach (var se in m_statusEffects) se.ModifySkillLevel(skill, ref level); }
     public void ModifyDamageMods(List<HitData.DamageModPair> mods) { foreach (var se in m_statusEffects) se.ModifyDamageMods(mods); }
 
@@ -164,8 +153,7 @@ public partial class Skills
 {
     public enum SkillType
     {
-        None, Swords, Knives, Clubs, Polearms, Spears, Blocking, Axes, Bows, ElementalMagic, BloodMagic, Unarmed,
-        Pickaxes, WoodCutting, Crossbows, Jump, Sneak, Run, Swim, Fishing, Ride, All = 999
+        None, Swords, Knives, Clubs, Polearms, Spears, Blocking, Axes, Bows, ElementalMagic, BloodMagic, Unarmed, All = 999
     }
 
     // Points of practice a skill needs for each level.
@@ -174,11 +162,9 @@ public partial class Skills
     public readonly Dictionary<SkillType, float> m_levels = new Dictionary<SkillType, float>();
     public readonly Dictionary<SkillType, float> m_accumulator = new Dictionary<SkillType, float>();
 
-    public Skills() { }
     public Skills(Character owner) => m_owner = owner;
 
     public float GetSkillLevel(SkillType skill) => m_levels.TryGetValue(skill, out float level) ? level : 0f;
-    public float GetSkillFactor(SkillType skill) => Mathf.Clamp01(GetSkillLevel(skill) / 100f);
     public void SetSkillLevel(SkillType skill, float level) => m_levels[skill] = Mathf.Clamp(level, 0f, 100f);
 
     // Practice adds up; each full level's worth of points raises the skill by one.

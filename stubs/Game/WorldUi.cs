@@ -7,13 +7,12 @@ using UnityEngine.UI;
 
 public partial class MessageHud
 {
-    public enum MessageType { TopLeft = 1, Center = 2 }
+    public enum MessageType { Center = 2 }
 
     public partial struct Message
     {
         public MessageType m_type;
         public string m_text;
-        public int m_amount;
         public float m_time;
     }
 
@@ -24,9 +23,9 @@ public partial class MessageHud
     public const int Keep = 50;
     public readonly List<Message> m_messages = new List<Message>();
 
-    public void ShowMessage(MessageType type, string text, int amount = 0, Sprite icon = null)
+    public void ShowMessage(MessageType type, string text)
     {
-        m_messages.Add(new Message { m_type = type, m_text = Localization.instance.Localize(text), m_amount = amount, m_time = Time.time });
+        m_messages.Add(new Message { m_type = type, m_text = Localization.instance.Localize(text), m_time = Time.time });
         if (m_messages.Count > Keep) m_messages.RemoveAt(0);
     }
 
@@ -42,11 +41,7 @@ public partial class Hud : MonoBehaviour
     public static Hud instance { get; private set; }
 
     public GameObject m_rootObject;
-    public int m_staminaFlashes;
     public int m_eitrFlashes;
-    public float m_staminaFlashUntil;
-    public float m_eitrFlashUntil;
-    public int m_updates;
 
     private void Awake() => instance = this;
 
@@ -55,27 +50,20 @@ public partial class Hud : MonoBehaviour
         if (instance == this) instance = null;
     }
 
-    // An empty gauge flashes for a moment; each flash is counted.
+    // An empty gauge flashes for a moment; each eitr flash is counted.
     public void StaminaBarEmptyFlash()
     {
-        m_staminaFlashes++;
-        m_staminaFlashUntil = Time.time + 0.5f;
     }
 
     public void EitrBarEmptyFlash()
     {
         m_eitrFlashes++;
-        m_eitrFlashUntil = Time.time + 0.5f;
     }
-
-    public bool IsStaminaFlashing() => Time.time < m_staminaFlashUntil;
-    public bool IsEitrFlashing() => Time.time < m_eitrFlashUntil;
 
     // The HUD shows while there is a local player to show.
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void Update()
     {
-        m_updates++;
         bool show = Player.m_localPlayer != null;
         if (m_rootObject != null && m_rootObject.activeSelf != show) m_rootObject.SetActive(show);
     }

@@ -10,14 +10,11 @@ namespace UnityEngine
     {
         public int shortNameHash { get; internal set; }
         public int fullPathHash { get; internal set; }
-        public int nameHash => fullPathHash;
         public int tagHash { get; internal set; }
         public float normalizedTime { get; internal set; }
         public float length { get; internal set; }
         public float speed { get; internal set; }
         public bool loop { get; internal set; }
-        public bool IsName(string name) { int h = Animator.StringToHash(name); return h == shortNameHash || h == fullPathHash; }
-        public bool IsTag(string tag) => Animator.StringToHash(tag) == tagHash;
     }
 
     public class Animator : Behaviour
@@ -32,7 +29,6 @@ namespace UnityEngine
         }
         private List<Layer> layers = new();
         private Dictionary<int, float> floats = new();
-        private Dictionary<int, int> ints = new();
         // Bools and triggers share one table; a trigger stays set until reset (no transitions consume it).
         private Dictionary<int, bool> bools = new();
 
@@ -46,8 +42,6 @@ namespace UnityEngine
 
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public float speed { get; set; } = 1f;
-        public bool applyRootMotion { get; set; }
-        public bool isInitialized => layers.Count > 0;
         public int layerCount => layers.Count;
 
         public int AddLayer(string name)
@@ -64,11 +58,7 @@ namespace UnityEngine
             l.current ??= s;
             return s.hash;
         }
-        public bool HasState(int layerIndex, int stateID) => layerIndex >= 0 && layerIndex < layers.Count && Find(layers[layerIndex], stateID) != null;
         public int GetLayerIndex(string layerName) => layers.FindIndex(l => l.name == layerName);
-        public string GetLayerName(int layerIndex) => layers[layerIndex].name;
-        public float GetLayerWeight(int layerIndex) => layers[layerIndex].weight;
-        public void SetLayerWeight(int layerIndex, float weight) => layers[layerIndex].weight = weight;
         private static State Find(Layer l, int hash) => l.states.Find(s => s.hash == hash || s.fullHash == hash);
         private Layer LayerOf(int layer, int hash, out State state)
         {
@@ -78,16 +68,6 @@ namespace UnityEngine
             return null;
         }
 
-        public void Play(string stateName, int layer = -1, float normalizedTime = 0f) => Play(StringToHash(stateName), layer, normalizedTime);
-        public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f)
-        {
-            Layer l = LayerOf(layer, stateNameHash, out State s);
-            if (l == null) return;
-            l.current = s; l.time = Math.Max(0f, normalizedTime) * s.length; l.next = null;
-        }
-        public void PlayInFixedTime(int stateNameHash, int layer = -1, float fixedTime = 0f) => CrossFadeInFixedTime(stateNameHash, 0f, layer, fixedTime);
-        public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration, int layer = -1, float fixedTimeOffset = 0f)
-            => CrossFadeInFixedTime(StringToHash(stateName), fixedTransitionDuration, layer, fixedTimeOffset);
         // A fade with a duration leaves the layer in transition until the duration has passed.
         public void CrossFadeInFixedTime(int stateHashName, float fixedTransitionDuration, int layer = -1, float fixedTimeOffset = 0f)
         {
@@ -95,14 +75,6 @@ namespace UnityEngine
             if (l == null) return;
             if (fixedTransitionDuration <= 0f || l.current == null) { l.current = s; l.time = fixedTimeOffset; l.next = null; return; }
             l.next = s; l.nextTime = fixedTimeOffset; l.fade = fixedTransitionDuration; l.fadeElapsed = 0f;
-        }
-        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = 0f)
-            => CrossFade(StringToHash(stateName), normalizedTransitionDuration, layer, normalizedTimeOffset);
-        public void CrossFade(int stateHashName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = 0f)
-        {
-            Layer l = LayerOf(layer, stateHashName, out State s);
-            if (l == null) return;
-            CrossFadeInFixedTime(stateHashName, normalizedTransitionDuration * (l.current?.length ?? 1f), layers.IndexOf(l), normalizedTimeOffset * s.length);
         }
 
         public void Update(float deltaTime)
@@ -127,30 +99,20 @@ namespace UnityEngine
             layerIndex >= 0 && layerIndex < layers.Count ? Info(layers[layerIndex].next, layers[layerIndex].nextTime, speed) : default;
         public bool IsInTransition(int layerIndex) => layerIndex >= 0 && layerIndex < layers.Count && layers[layerIndex].next != null;
 
-        public void SetBool(string name, bool value) => bools[StringToHash(name)] = value;
         public void SetBool(int id, bool value) => bools[id] = value;
         public bool GetBool(string name) => GetBool(StringToHash(name));
         public bool GetBool(int id) => bools.TryGetValue(id, out bool v) && v;
         public void SetTrigger(string name) => bools[StringToHash(name)] = true;
-        public void SetTrigger(int id) => bools[id] = true;
         public void ResetTrigger(string name) => bools[StringToHash(name)] = false;
-        public void ResetTrigger(int id) => bools[id] = false;
-        public void SetFloat(string name, float value) => floats[StringToHash(name)] = value;
         public void SetFloat(int id, float value) => floats[id] = value;
-        public void SetFloat(int id, float value, float dampTime, float deltaTime) => floats[id] = value;
         public float GetFloat(string name) => GetFloat(StringToHash(name));
         public float GetFloat(int id) => floats.TryGetValue(id, out float v) ? v : 0f;
-        public void SetInteger(string name, int value) => ints[StringToHash(name)] = value;
-        public void SetInteger(int id, int value) => ints[id] = value;
-        public int GetInteger(string name) => GetInteger(StringToHash(name));
-        public int GetInteger(int id) => ints.TryGetValue(id, out int v) ? v : 0;
     }
 
     public class RuntimeAnimatorController : Object
     {
         private List<AnimationClip> clips = new();
         public virtual AnimationClip[] animationClips { get => clips.ToArray(); set => clips = (value ?? Array.Empty<AnimationClip>()).ToList(); }
-        public void AddClip(AnimationClip clip) => clips.Add(clip);
     }
 
     public class AnimatorOverrideController : RuntimeAnimatorController
@@ -198,8 +160,6 @@ namespace UnityEngine
         public AnimationClip() { }
         public AnimationClip(string name, float length = 1f) { objName = name; this.length = length; }
         public float length { get; set; } = 1f;
-        public float frameRate { get; set; } = 30f;
-        public bool legacy { get; set; }
         public AnimationEvent[] events { get => eventList.ToArray(); set => eventList = (value ?? Array.Empty<AnimationEvent>()).ToList(); }
         public void AddEvent(AnimationEvent e) { eventList.Add(e); eventList.Sort((a, b) => a.time.CompareTo(b.time)); }
     }
@@ -208,9 +168,5 @@ namespace UnityEngine
     {
         public string functionName { get; set; } = "";
         public float time { get; set; }
-        public string stringParameter { get; set; } = "";
-        public float floatParameter { get; set; }
-        public int intParameter { get; set; }
-        public Object objectReferenceParameter { get; set; }
     }
 }

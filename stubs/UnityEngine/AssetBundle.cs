@@ -23,7 +23,6 @@ namespace UnityEngine
             }
         }
 
-        public static AssetBundle LoadFromFile(string path) => System.IO.File.Exists(path) ? LoadFromMemory(System.IO.File.ReadAllBytes(path)) : null;
         public static AssetBundle LoadFromMemory(byte[] data)
         {
             if (data == null || data.Length == 0 || Array.IndexOf(data, (byte)0) >= 0) return null;
@@ -129,16 +128,5 @@ namespace UnityEngine
             return null;
         }
         public T LoadAsset<T>(string name) where T : Object => (T)Find(name, typeof(T));
-        public Object LoadAsset(string name) => Find(name, typeof(Object));
-        public Object LoadAsset(string name, Type type) => Find(name, type);
-        public T[] LoadAllAssets<T>() where T : Object => assets.Where(Alive).OfType<T>().ToArray();
-        public bool Contains(string name) => Find(name, typeof(Object)) != null;
-        public string[] GetAllAssetNames() => assets.Where(Alive).Select(a => a.name.ToLowerInvariant()).ToArray();
-        public void Unload(bool unloadAllLoadedObjects)
-        {
-            if (unloadAllLoadedObjects) foreach (Object a in assets) DestroyImmediate(a);
-            assets.Clear();
-            destroyed = true;
-        }
     }
 }

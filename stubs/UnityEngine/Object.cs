@@ -13,7 +13,6 @@ namespace UnityEngine
         [NonSerialized] private int id = --lastId;
 
         public virtual string name { get => objName; set => objName = value; }
-        public HideFlags hideFlags { get; set; }
         public int GetInstanceID() => id;
         public override string ToString() => (object)this == null ? "null" : $"{name} ({GetType().FullName})";
 
@@ -24,7 +23,6 @@ namespace UnityEngine
             return xn || yn ? xn && yn : ReferenceEquals(x, y);
         }
         public static bool operator !=(Object x, Object y) => !(x == y);
-        public static implicit operator bool(Object obj) => Alive(obj);
 
         // Deferred to the end of the frame step, as the engine does.
         public static void Destroy(Object obj) => Destroy(obj, 0f);
@@ -49,19 +47,14 @@ namespace UnityEngine
         public static void DontDestroyOnLoad(Object obj) { }
 
         public static T Instantiate<T>(T original) where T : Object => Cloner.Instantiate(original, null, true, null, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => Cloner.Instantiate(original, parent, false, null, null);
         public static T Instantiate<T>(T original, Transform parent, bool worldSpace) where T : Object => Cloner.Instantiate(original, parent, worldSpace, null, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Cloner.Instantiate(original, null, true, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => Cloner.Instantiate(original, parent, true, position, rotation);
 
         public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType<T>(false);
         public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object =>
             GameObject.all.ToArray().Where(g => Alive(g) && (includeInactive || g.activeInHierarchy))
                 .SelectMany(g => g.comps.Cast<Object>().Prepend(g)).OfType<T>().Where(Alive).ToArray();
-        public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
     }
-
-    [Flags] public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
 
     public sealed class GameObject : Object
     {
@@ -72,7 +65,6 @@ namespace UnityEngine
         [NonSerialized] private int layerIndex;
         [NonSerialized] private string tagName = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, null, Type.EmptyTypes) { }
         public GameObject(string name, params Type[] components) : this(name, null, components) { }
         internal GameObject(string name, Transform parent, Type[] components)
@@ -88,10 +80,8 @@ namespace UnityEngine
         }
 
         public Transform transform => comps.Count > 0 ? (Transform)comps[0] : null;
-        public GameObject gameObject => this;
         public int layer { get => layerIndex; set => layerIndex = value; }
         public string tag { get => tagName; set => tagName = value ?? "Untagged"; }
-        public bool CompareTag(string t) => tagName == t;
         public bool activeSelf => selfActive;
         public bool activeInHierarchy
         {
@@ -126,24 +116,9 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) => comps.FirstOrDefault(c => type.IsInstanceOfType(c) && Alive(c));
         public T GetComponent<T>() { foreach (var c in comps) if (c is T t && Alive(c)) return t; return default; }
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public T[] GetComponents<T>() => comps.Where(Alive).OfType<T>().ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false) => Walk(includeInactive).SelectMany(g => g.comps).Where(Alive).OfType<T>().FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Walk(includeInactive).SelectMany(g => g.comps).Where(Alive).OfType<T>().ToArray();
-        public T GetComponentInParent<T>(bool includeInactive = false)
-        {
-            for (Transform t = transform; t != null; t = t.parentT)
-                if (includeInactive || t.go.activeInHierarchy)
-                    foreach (var c in t.go.comps) if (c is T r && Alive(c)) return r;
-            return default;
-        }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var found = new List<T>();
-            for (Transform t = transform; t != null; t = t.parentT)
-                if (includeInactive || t.go.activeInHierarchy) found.AddRange(t.go.comps.Where(Alive).OfType<T>());
-            return found.ToArray();
-        }
 
         // Depth first, this object first; inactive branches are skipped unless asked for.
         internal IEnumerable<GameObject> Walk(bool includeInactive)
@@ -160,8 +135,6 @@ namespace UnityEngine
                     if (includeInactive || kids[i].go.selfActive) stack.Push(kids[i].go);
             }
         }
-
-        public static GameObject Find(string name) => all.FirstOrDefault(g => Alive(g) && g.activeInHierarchy && g.name == name);
 
         internal void DestroyNow()
         {
@@ -187,16 +160,10 @@ namespace UnityEngine
         public GameObject gameObject => go;
         public Transform transform => go?.transform;
         public override string name { get => go != null ? go.name : objName; set { if (go != null) go.name = value; else objName = value; } }
-        public string tag { get => go.tag; set => go.tag = value; }
-        public bool CompareTag(string t) => go.CompareTag(t);
-        public Component GetComponent(Type type) => go.GetComponent(type);
         public T GetComponent<T>() => go.GetComponent<T>();
-        public bool TryGetComponent<T>(out T component) => go.TryGetComponent(out component);
         public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>(bool includeInactive = false) => go.GetComponentInParent<T>(includeInactive);
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => go.GetComponentsInParent<T>(includeInactive);
 
         internal void DestroyNow()
         {
@@ -227,20 +194,6 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         [NonSerialized] internal bool awoken, enabledState, started;
-        public bool useGUILayout { get; set; } = true;
-        public void Invoke(string methodName, float time) =>
-            EngineLoop.After(time, () => { if (Alive(this)) Lifecycle.Call(this, methodName); }, this, methodName);
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            void Tick() { if (!Alive(this)) return; Lifecycle.Call(this, methodName); EngineLoop.After(repeatRate, Tick, this, methodName); }
-            EngineLoop.After(time, Tick, this, methodName);
-        }
-        public void CancelInvoke() => EngineLoop.Cancel(this, null);
-        public void CancelInvoke(string methodName) => EngineLoop.Cancel(this, methodName);
-        public bool IsInvoking(string methodName) => EngineLoop.timers.Any(t => t.owner == this && t.method == methodName);
-        public Coroutine StartCoroutine(System.Collections.IEnumerator routine) => EngineLoop.Start(this, routine);
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.stopped = true; }
-        public void StopAllCoroutines() { foreach (var c in EngineLoop.coroutines) if (c.owner == this) c.stopped = true; }
     }
 
     public class ScriptableObject : Object

@@ -6,14 +6,6 @@ using System.Linq;
 namespace UnityEngine
 {
     public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
-
-    public struct Ray
-    {
-        public Vector3 origin, direction;
-        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
-        public Vector3 GetPoint(float d) => origin + direction * d;
-    }
 
     public struct RaycastHit
     {
@@ -21,30 +13,19 @@ namespace UnityEngine
         public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider { get; internal set; }
-        public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
     }
 
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
-        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>(true);
         internal virtual Bounds LocalBox => new(Vector3.zero, Vector3.zero);
-        public Bounds bounds => Physics.WorldBox(transform.localToWorldMatrix, LocalBox);
-        public Vector3 ClosestPoint(Vector3 p) => Physics.Closest(this, p);
     }
     public class BoxCollider : Collider
     {
         public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
         internal override Bounds LocalBox => new(center, size);
-    }
-    public class SphereCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-        internal override Bounds LocalBox => new(center, Vector3.one * (2 * radius));
     }
     // Answers as its bounding box (direction 0/1/2 = x/y/z).
     public class CapsuleCollider : Collider
@@ -58,34 +39,12 @@ namespace UnityEngine
             get { Vector3 s = Vector3.one * (2 * radius); s[direction] = Mathf.Max(height, 2 * radius); return new Bounds(center, s); }
         }
     }
-    public class MeshCollider : Collider
-    {
-        public Mesh sharedMesh { get; set; }
-        public bool convex { get; set; }
-        internal override Bounds LocalBox => sharedMesh?.bounds ?? default;
-    }
 
     public class Rigidbody : Component
     {
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
         public Vector3 linearVelocity { get; set; }
-        public Vector3 velocity { get => linearVelocity; set => linearVelocity = value; }
-        public Vector3 angularVelocity { get; set; }
-        public bool isKinematic { get; set; }
-        public bool useGravity { get; set; } = true;
-        public float mass { get; set; } = 1f;
-        public void MovePosition(Vector3 p) => position = p;
-        public void MoveRotation(Quaternion r) => rotation = r;
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
-        {
-            if (isKinematic) return;
-            linearVelocity += mode switch
-            {
-                ForceMode.VelocityChange => force, ForceMode.Impulse => force / mass,
-                ForceMode.Acceleration => force * Time.fixedDeltaTime, _ => force * Time.fixedDeltaTime / mass
-            };
-        }
     }
 
     public struct LayerMask
@@ -98,11 +57,7 @@ namespace UnityEngine
                 "Default_small", "character_ghost", "WaterVolume", "effect", "smoke", "viewblock" };
             Array.Copy(known, names, known.Length);
         }
-        public int value { get; set; }
-        public static implicit operator int(LayerMask m) => m.value;
-        public static implicit operator LayerMask(int v) => new() { value = v };
         public static int NameToLayer(string name) => Array.IndexOf(names, name);
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? names[layer] ?? "" : "";
         public static int GetMask(params string[] layers)
         {
             int mask = 0;
@@ -115,18 +70,8 @@ namespace UnityEngine
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
         public const int AllLayers = -1;
-        public const int IgnoreRaycastLayer = 1 << 2;
         public static bool queriesHitTriggers { get; set; } = true;
-        public static Vector3 gravity { get; set; } = new(0, -9.81f, 0);
-        public static void SyncTransforms() { }
 
-        internal static Bounds WorldBox(Matrix4x4 m, Bounds local)
-        {
-            var b = new Bounds(m.MultiplyPoint3x4(local.center), Vector3.zero);
-            for (int i = 0; i < 8; i++)
-                b.Encapsulate(m.MultiplyPoint3x4(local.center + Vector3.Scale(local.extents, new Vector3((i & 1) * 2 - 1, (i & 2) - 1, (i & 4) / 2 - 1))));
-            return b;
-        }
         internal static Vector3 Closest(Collider c, Vector3 p)
         {
             Bounds box = c.LocalBox;
@@ -180,24 +125,10 @@ namespace UnityEngine
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
             => Nearest(origin, direction, 0, maxDistance, layerMask, queryTriggerInteraction, out hitInfo);
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => Nearest(origin, direction, 0, maxDistance, layerMask, queryTriggerInteraction, out _);
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => Nearest(ray.origin, ray.direction, 0, maxDistance, layerMask, queryTriggerInteraction, out hitInfo);
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            var hits = new List<RaycastHit>();
-            Vector3 dir = direction.normalized;
-            foreach (Collider c in Candidates(layerMask, queryTriggerInteraction))
-                if (Cast(c, origin, dir, 0, maxDistance, out RaycastHit h)) hits.Add(h);
-            return hits.OrderBy(h => h.distance).ToArray();
-        }
         public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
             => Linecast(start, end, out _, layerMask, queryTriggerInteraction);
         public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
             => Nearest(start, end - start, 0, (end - start).magnitude, layerMask, queryTriggerInteraction, out hitInfo);
-        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => Nearest(origin, direction, radius, maxDistance, layerMask, queryTriggerInteraction, out hitInfo);
         // A swept capsule is taken as spheres swept from five points along its segment.
         public static bool CapsuleCast(Vector3 point1, Vector3 point2, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
@@ -210,7 +141,5 @@ namespace UnityEngine
         }
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
             => Candidates(layerMask, queryTriggerInteraction).Where(c => (Closest(c, position) - position).sqrMagnitude <= radius * radius).ToArray();
-        public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => OverlapSphere(position, radius, layerMask, queryTriggerInteraction).Length > 0;
     }
 }
