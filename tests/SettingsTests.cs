@@ -109,6 +109,8 @@ public class SettingsTests
     {
         World.Ensure();
         var player = GameWorld.SpawnPlayer(new Vector3(50, 0, 50), false);
+        var local = Player.m_localPlayer;
+        var (held, stamina0, eitr0) = (local.m_rightItem, local.m_stamina, local.m_eitr);
         try
         {
             CastersSettings.Enabled.Value = true;
@@ -118,9 +120,21 @@ public class SettingsTests
             string log = World.Captured(() => stamina = player.GetMaxStamina() + player.GetMaxStamina());
             Assert.Equal(2 * player.m_baseStamina, stamina);
             Assert.Single(log.Split('\n'), l => l.Contains("GearEitr") && l.Contains("the game goes on"));
+
+            // A throwing prefix too: a worn wand that lost its custom data makes the cast prefix
+            // throw, and the game's attack still starts
+            var wand = ObjectDB.instance.GetItemPrefab("EE_Wand_Meadows").GetComponent<ItemDrop>().m_itemData.Clone();
+            wand.m_customData = null;
+            local.m_rightItem = wand;
+            (local.m_stamina, local.m_eitr) = (1000f, 1000f);
+            bool started = false;
+            log = World.Captured(() => { started = local.StartAttack(true); local.StartAttack(true); });
+            Assert.True(started);
+            Assert.Single(log.Split('\n'), l => l.Contains("SpellCast") && l.Contains("the game goes on"));
         }
         finally
         {
+            (local.m_rightItem, local.m_currentAttack, local.m_stamina, local.m_eitr) = (held, null, stamina0, eitr0);
             Object.DestroyImmediate(player.gameObject);
             CastersSettings.Enabled.Value = false;
         }
