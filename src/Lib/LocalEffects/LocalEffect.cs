@@ -10,8 +10,6 @@ public static class LocalEffect
     // A sound prefab is dropped after this, in case it brings no timer of its own
     private const float SoundSeconds = 10f;
 
-    private static GameObject stage;
-
     // An instance under the parent at the position (world space), or null for a null prefab.
     // play: every particle system is started at once (false leaves them for the caller to
     // start); strength: each particle system's start alpha is multiplied by it, 1 as authored
@@ -34,8 +32,8 @@ public static class LocalEffect
     {
         if (prefab == null) return null;
 
-        // Made under an inactive stage, so nothing on it wakes before its network views are gone
-        var effect = Object.Instantiate(prefab, Stage, false);
+        // Made under the inactive bench, so nothing on it wakes before its network views are gone
+        var effect = Object.Instantiate(prefab, BundlePrefabs.PrefabBench.Holder, false);
         effect.name = prefab.name;
         foreach (var view in effect.GetComponentsInChildren<ZNetView>(true)) Object.DestroyImmediate(view);
 
@@ -63,20 +61,6 @@ public static class LocalEffect
     private static void Expire(GameObject effect, float seconds)
     {
         if (effect != null) effect.AddComponent<Expiry>().At = Time.time + seconds;
-    }
-
-    private static Transform Stage
-    {
-        get
-        {
-            if (stage == null)
-            {
-                stage = new GameObject("EliteEquipment_LocalEffects");
-                stage.SetActive(false);
-                Object.DontDestroyOnLoad(stage);
-            }
-            return stage.transform;
-        }
     }
 
     // Destroys its object once the time comes
