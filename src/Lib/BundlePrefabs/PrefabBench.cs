@@ -1,4 +1,3 @@
-using System.Reflection;
 using UnityEngine;
 
 namespace BundlePrefabs;
@@ -7,9 +6,6 @@ namespace BundlePrefabs;
 public static class PrefabBench
 {
     private static GameObject bench;
-
-    private static readonly MethodInfo memberwise =
-        typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
 
     // Inactive, so nothing placed under it wakes (no Awake, no network view) or shows
     internal static Transform Holder
@@ -30,19 +26,9 @@ public static class PrefabBench
     public static GameObject Copy(GameObject source, string name)
     {
         var copy = Object.Instantiate(source, Holder, false);
+        // The engine's copy deep-copies the item data, so renaming or restating the copy never
+        // reaches the game's item
         copy.name = name;
-
-        // The engine copies item data already; this makes sure of it, since the copy's name,
-        // icons and stats are rewritten and must never reach the game's item
-        var game = source.GetComponent<ItemDrop>()?.m_itemData;
-        var data = copy.GetComponent<ItemDrop>()?.m_itemData;
-        if (game != null && data != null)
-        {
-            if (ReferenceEquals(data, game)) copy.GetComponent<ItemDrop>().m_itemData = data = Clone(data);
-            if (data.m_shared != null && ReferenceEquals(data.m_shared, game.m_shared)) data.m_shared = Clone(data.m_shared);
-        }
         return copy;
     }
-
-    private static T Clone<T>(T data) => (T)memberwise.Invoke(data, null);
 }
