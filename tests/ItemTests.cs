@@ -66,6 +66,7 @@ public class ItemTests
     {
         World.Ensure();
         var bundle = BundlePrefabs.EmbeddedBundle.Load(typeof(Plugin).Assembly, "ee_weapons");
+        var wearer = GameWorld.SpawnPlayer(new Vector3(60, 0, 60), false);
         // 22 weapons, as the settings' text names them
         Assert.Equal(22, WeaponSets.All.Count);
         foreach (var set in WeaponSets.All)
@@ -86,6 +87,12 @@ public class ItemTests
                 Assert.Equal(set.Asset + "_held", held.name);
                 Assert.Equal(30, held.bindposes.Length);
                 Assert.Equal([10, 29], held.boneWeights.Select(w => w.boneIndex0).Distinct().OrderBy(b => b));
+                // In the hand, the skinned pair bound to the wearer's bones
+                Assert.True(wearer.EquipItem(wearer.GetInventory().AddItem(set.Item, 1)));
+                GameWorld.Frames(1);
+                var shown = wearer.m_visEquipment.m_rightItemInstance.GetComponentInChildren<SkinnedMeshRenderer>(true);
+                Assert.Same(held, shown.sharedMesh);
+                Assert.Same(wearer.m_visEquipment.m_bodyModel.bones, shown.bones);
                 var boxes = attach.GetComponentsInChildren<BoxCollider>(true);
                 if (set.Kind == WeaponKind.Dual)
                 {
@@ -105,6 +112,7 @@ public class ItemTests
                 mine.m_damagesPerLevel.GetTotalDamage(), 3);
             Assert.Equal(set.Thrown, set.Projectile != null);
         }
+        Object.DestroyImmediate(wearer.gameObject);
         Assert.Equal(13, WeaponSets.All.Count(s => s.Kind == WeaponKind.Handed));
         var spear = WeaponSets.All.Single(s => s.Thrown);
         Assert.Equal("EE_projectile_spear_blackmetal", spear.Projectile.name);

@@ -223,9 +223,11 @@ public static partial class GameContent
         }
     }
 
-    // The parts the plug-in looks for: attach with the model (and trail, glow), attach_skin, the dish's steam.
+    // The parts the plug-in looks for: attach_skin (first, so the skinned kinds show it in the hand),
+    // attach with the model (and trail, glow), the dish's steam.
     private static void Parts(GameObject go, string name, string kindName, Kind kind, int tier, string part)
     {
+        if (kind.Skin) Skin(go, name, kindName);
         var attach = Child(go.transform, "attach").transform;
         if (kindName == "Fist")
         {
@@ -253,7 +255,6 @@ public static partial class GameContent
             glow.SetActive(false);
             Child(attach, "equiped").SetActive(false);
         }
-        if (kind.Skin) Skin(go, name, kindName);
         if (kindName == "Dish") Child(go.transform, "fx_FoodSteam_Small").AddComponent<ParticleSystem>();
     }
 

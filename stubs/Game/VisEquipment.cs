@@ -136,15 +136,17 @@ public partial class VisEquipment : MonoBehaviour
         if (shown != null) Object.Destroy(shown);
     }
 
-    // The item's `attach` holder in the hand, or else its `attach_skin` bound to the body's bones.
+    // The item's first child named `attach` (held in the hand) or `attach_skin` (bound to the body's bones).
     private GameObject AttachItem(int itemHash, Transform joint)
     {
         var prefab = itemHash != 0 && ObjectDB.instance != null ? ObjectDB.instance.GetItemPrefab(itemHash) : null;
         if (prefab == null || joint == null) return null;
-        var attach = prefab.transform.Find("attach");
-        if (attach != null) return Shown(Object.Instantiate(attach.gameObject, joint, false));
-        var skin = prefab.transform.Find("attach_skin");
-        return skin != null ? Bind(Shown(Object.Instantiate(skin.gameObject, transform, false))) : null;
+        foreach (Transform part in prefab.transform)
+        {
+            if (part.name == "attach") return Shown(Object.Instantiate(part.gameObject, joint, false));
+            if (part.name == "attach_skin") return Bind(Shown(Object.Instantiate(part.gameObject, transform, false)));
+        }
+        return null;
     }
 
     // A shown copy is only looks: no colliders, on and placed at its parent.
