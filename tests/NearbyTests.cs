@@ -54,6 +54,9 @@ public class NearbyTests
             Assert.Contains(bolt, g => g.name == "ee_fx_mendbolt" && g.transform.parent.name == "EE_HealFlight");
             Assert.DoesNotContain(bolt, g => g.name == "ee_fx_mend");
             Assert.Contains(Shown(() => GameWorld.Frames(20)), g => g.name == "ee_fx_mend" && g.transform.parent == far.transform);
+            // Each Mend ends by its own timer
+            GameWorld.Frames(60);
+            Assert.DoesNotContain(me.transform.Cast<Transform>().Concat(far.transform.Cast<Transform>()), t => t.name == "ee_fx_mend");
 
             // A dedicated server (no graphics device) loads and shows nothing; with one, the same effect shows
             Vector3 at = far.transform.position;
