@@ -54,7 +54,16 @@ public partial class ZNet : MonoBehaviour
     public DateTime GetTime() => Epoch + TimeSpan.FromSeconds(Time.time);
     public List<ZNetPeer> GetPeers() => m_peers;
 
-    public void AddPeer(ZNetPeer peer) => OnNewConnection(peer);
+    // A peer joins in the game's order: the connection, its uid not yet known; then the peer-info
+    // exchange tells the uid and the peer joins the routed calls.
+    public void AddPeer(ZNetPeer peer)
+    {
+        long uid = peer.m_uid;
+        peer.m_uid = 0;
+        OnNewConnection(peer);
+        peer.m_uid = uid;
+        ZRoutedRpc.instance?.AddPeer(peer);
+    }
 
     public void RemovePeer(ZNetPeer peer)
     {
@@ -69,7 +78,11 @@ public partial class ZNet : MonoBehaviour
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void Disconnect(ZNetPeer peer) => m_peers.Remove(peer);
+    private void Disconnect(ZNetPeer peer)
+    {
+        m_peers.Remove(peer);
+        ZRoutedRpc.instance?.RemovePeer(peer);
+    }
 
     // The local player (if any) and every peer's character.
     public List<PlayerInfo> GetPlayerList()
@@ -99,6 +112,16 @@ public partial class ZRoutedRpc
 
     public readonly List<Call> m_kept = new List<Call>();
     private readonly Dictionary<string, Delegate> m_handlers = new Dictionary<string, Delegate>();
+    private readonly List<ZNetPeer> m_peers = new List<ZNetPeer>();
+
+    // The peers that routed calls reach: each joins once its uid is known.
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void AddPeer(ZNetPeer peer)
+    {
+        if (!m_peers.Contains(peer)) m_peers.Add(peer);
+    }
+
+    public void RemovePeer(ZNetPeer peer) => m_peers.Remove(peer);
 
     public void Register<T1>(string name, Action<long, T1> handler) => m_handlers[name] = handler;
     public void Register<T1, T2>(string name, Action<long, T1, T2> handler) => m_handlers[name] = handler;
@@ -111,8 +134,7 @@ public partial class ZRoutedRpc
         parameters ??= new object[0];
         if (targetPeerID == self || targetPeerID == Everybody) HandleRoutedRPC(self, method, parameters);
         if (targetPeerID == self) return;
-        IEnumerable<long> targets = targetPeerID != Everybody ? new[] { targetPeerID }
-            : ZNet.instance != null ? ZNet.instance.GetPeers().Select(p => p.m_uid) : Enumerable.Empty<long>();
+        IEnumerable<long> targets = targetPeerID != Everybody ? new[] { targetPeerID } : m_peers.Select(p => p.m_uid);
         foreach (long target in targets)
             m_kept.Add(new Call { m_target = target, m_method = method, m_parameters = parameters });
     }

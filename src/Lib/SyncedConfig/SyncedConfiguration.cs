@@ -50,26 +50,27 @@ public sealed class SyncedConfiguration
         if (!patched)
         {
             patched = true;
-            Postfix(harmony, "Awake", nameof(AwakePostfix));
-            Postfix(harmony, "OnNewConnection", nameof(ConnectPostfix));
-            Postfix(harmony, "Disconnect", nameof(DisconnectPostfix));
+            Postfix(harmony, typeof(ZNet), "Awake", nameof(AwakePostfix));
+            // A new peer's uid is known only once the game adds it to its routed calls
+            Postfix(harmony, typeof(ZRoutedRpc), "AddPeer", nameof(ConnectPostfix));
+            Postfix(harmony, typeof(ZNet), "Disconnect", nameof(DisconnectPostfix));
         }
         // Loaded after the network woke: register now rather than at the next ZNet.Awake
         if (ZNet.instance != null) Register();
     }
 
-    private void Postfix(Harmony harmony, string method, string patch)
+    private void Postfix(Harmony harmony, Type type, string method, string patch)
     {
-        var original = AccessTools.Method(typeof(ZNet), method);
-        if (original == null) { log.LogError($"{name}: ZNet.{method} not found, settings will not sync"); return; }
+        var original = AccessTools.Method(type, method);
+        if (original == null) { log.LogError($"{name}: {type.Name}.{method} not found, settings will not sync"); return; }
         harmony.Patch(original, postfix: new HarmonyMethod(typeof(SyncedConfiguration), patch));
     }
 
     private static void AwakePostfix() { foreach (var synced in finished) { synced.Restore(); synced.Register(); } }
 
-    private static void ConnectPostfix(ZNet __instance, ZNetPeer peer)
+    private static void ConnectPostfix(ZNetPeer peer)
     {
-        if (!__instance.IsServer() || peer == null) return;
+        if (ZNet.instance == null || !ZNet.instance.IsServer() || peer == null) return;
         foreach (var synced in finished) synced.Send(peer.m_uid, synced.entries);
     }
 
