@@ -140,6 +140,19 @@ public class HudTests
             Assert.True(open.gameObject.activeSelf);
             Assert.False(window.gameObject.activeSelf);
             Click(open);
+
+            // The inventory screen made anew, as after a logout and login: the book is built again, rows too
+            UnityEngine.Object.DestroyImmediate(gui.gameObject);
+            GameWorld.Frames(1);
+            gui = GameContent.MakeInventoryGui();
+            gui.gameObject.SetActive(true);
+            gui.Show();
+            GameWorld.Frames(1);
+            window = gui.m_player.parent.Find("EE_Spellbook");
+            open = gui.m_player.Find("EE_SpellbookButton").GetComponent<Button>();
+            Click(open);
+            Click(window.Find("EE_SpellRow_swiftness").GetComponent<Button>());
+            Assert.Equal(",swiftness", wand.m_customData[Loadout.SlotsKey]);
             player.UnequipItem(wand);
             GameWorld.Frames(1);
             Assert.False(window.gameObject.activeSelf);

@@ -13,7 +13,7 @@ public static class SpellBar
   private static RectTransform bar;
   private static ItemDrop.ItemData shownWand;
   private static string shownLoadout;
-  private static int shownKnown = -1;
+  private static string shownKnown;
   private static int shownWords = -1;
 
   public static void Tick()
@@ -36,9 +36,7 @@ public static class SpellBar
   private static bool Changed(Player player, ItemDrop.ItemData wand)
   {
     wand.m_customData.TryGetValue("EliteEquipment.loadout", out string loadout);
-    // The length of the saved known list stands in for its content, so an edit that keeps the
-    // length is not seen.
-    int known = player.m_customData.TryGetValue("EliteEquipment.spells", out string list) ? list.Length : 0;
+    string known = player.m_customData.TryGetValue("EliteEquipment.spells", out string list) ? list : "";
     // Redraws only when wand, loadout, known list or language changed, as each tick would
     // otherwise rebuild sprites and text.
     if (wand == shownWand && loadout == shownLoadout && known == shownKnown && Translations.Lang.Version == shownWords) return false;

@@ -17,7 +17,7 @@ public static class Spellbook
   /// Slot 0 is the one being edited until another is picked.
   /// </summary>
   private static int editing;
-  private static int shownKnown = -1;
+  private static string shownKnown;
   private static int shownWords = -1;
   private static ItemDrop.ItemData shownWand;
   private static string shownLoadout;
@@ -71,7 +71,7 @@ public static class Spellbook
   private static bool Changed(Player player, ItemDrop.ItemData wand)
   {
     wand.m_customData.TryGetValue("EliteEquipment.loadout", out string loadout);
-    int known = player.m_customData.TryGetValue("EliteEquipment.spells", out string list) ? list.Length : 0;
+    string known = player.m_customData.TryGetValue("EliteEquipment.spells", out string list) ? list : "";
     // Dirty overrides the checks so user picks redraw even when nothing else moved.
     if (!dirty && wand == shownWand && loadout == shownLoadout && known == shownKnown && Translations.Lang.Version == shownWords) return false;
 

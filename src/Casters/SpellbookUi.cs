@@ -72,9 +72,10 @@ public static class SpellbookUi
             return false;
         }
 
-        // The labels from an earlier build would point at destroyed texts, so the list starts
-        // empty.
+        // The labels and rows from an earlier build would point at destroyed objects, so the lists
+        // start empty.
         labels.Clear();
+        Rows.Clear();
 
         MakeButton(toggle);
         MakeWindow(hotbar, pickSlot);
