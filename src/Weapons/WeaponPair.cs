@@ -61,7 +61,7 @@ public static class WeaponPair
         var second = WeaponParts.Place(left.gameObject, attach, LeftDropped, LeftDroppedTurn, material);
 
         // The model's collider boxes, one per axe.
-        Box(root.Find("col_box_axe"), root, axe.transform);
+        Box(root.Find("col_box_axe"), right, axe.transform);
         // The left box is measured in the left frame, matching how the left axe was added to the
         // held mesh.
         Box(root.Find("col_box_left_axe"), left, second.transform);
