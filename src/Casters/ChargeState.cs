@@ -46,14 +46,14 @@ namespace EliteEquipment.Casters
     {
       charge = 0.0f;
       ZDO zdo = Zdo(player);
-      long num1 = zdo != null ? zdo.GetLong(StartKey, 0L) : 0L;
-      if (num1 == 0L || (Object) ZNet.instance == (Object) null)
+      long start = zdo != null ? zdo.GetLong(StartKey, 0L) : 0L;
+      if (start == 0L || ZNet.instance == null)
         return false;
-      long num2 = zdo.GetLong(EndKey, 0L);
+      long end = zdo.GetLong(EndKey, 0L);
       // With no end stamp the charge keeps growing with network time.
-      long ticks = num2 != 0L ? num2 : ZNet.instance.GetTime().Ticks;
+      long ticks = end != 0L ? end : ZNet.instance.GetTime().Ticks;
       // Ticks are 100 ns, so 1e7 per second. For example, 1.5 s held gives 1.5 / 3 = 0.5.
-      charge = Mathf.Clamp01((float) ((ticks - num1) / 10000000.0) / 3f);
+      charge = Mathf.Clamp01((float) ((ticks - start) / 10000000.0) / CasterControls.FullCharge);
       return true;
     }
 
@@ -66,7 +66,7 @@ namespace EliteEquipment.Casters
 
     private static ZDO Zdo(Player player)
     {
-      return !((Object) player != (Object) null) || !((Object) ((Character) player).m_nview != (Object) null) || !((Character) player).m_nview.IsValid() ? (ZDO) null : ((Character) player).m_nview.GetZDO();
+      return player == null || player.m_nview == null || !player.m_nview.IsValid() ? null : player.m_nview.GetZDO();
     }
 
     private static long Ticks(float at)

@@ -10,79 +10,77 @@ namespace EliteEquipment.Casters
   {
     private const float Shortest = 0.01f;
     private static readonly Vector3 PalmOffset = new Vector3(-0.003f, 0.089f, 0.011f);
-    private static readonly Dictionary<Player, ChargeStream.Drawn> drawn = new Dictionary<Player, ChargeStream.Drawn>();
+    private static readonly Dictionary<Player, Drawn> drawn = new Dictionary<Player, Drawn>();
     private static readonly List<Player> gone = new List<Player>();
 
     public static void Tick()
     {
-      foreach (Player allPlayer in Player.GetAllPlayers())
-        ChargeStream.Draw(allPlayer);
-      if (ChargeStream.drawn.Count <= 0)
+      foreach (Player player in Player.GetAllPlayers())
+        Draw(player);
+      if (drawn.Count <= 0)
         return;
-      ChargeStream.Sweep();
+      Sweep();
     }
 
     private static void Draw(Player player)
     {
-      float charge;
       // The beam disappears once the charge is full.
-      bool charging = ChargeState.Holding(player, out charge) && (double) charge < 1.0;
-      Transform tip = charging ? TipSpawn.Tip(player) : (Transform) null;
-      Transform palm = charging && (Object) player.m_visEquipment != (Object) null ? player.m_visEquipment.m_leftHand : (Transform) null;
-      ChargeStream.Drawn drawn;
-      ChargeStream.drawn.TryGetValue(player, out drawn);
+      bool charging = ChargeState.Holding(player, out float charge) && charge < 1f;
+      Transform tip = charging ? TipSpawn.Tip(player) : null;
+      Transform palm = charging && player.m_visEquipment != null ? player.m_visEquipment.m_leftHand : null;
+      ChargeStream.drawn.TryGetValue(player, out Drawn drawn);
       // If the palm or tip changed (re-equip or model swap), the beam is rebuilt rather than
       // re-aimed at a stale transform.
-      if (drawn != null && ((Object) palm == (Object) null || (Object) tip == (Object) null || (Object) drawn.Palm != (Object) palm || (Object) drawn.Tip != (Object) tip))
+      if (drawn != null && (palm == null || tip == null || drawn.Palm != palm || drawn.Tip != tip))
       {
-        ChargeStream.Remove(drawn);
+        Remove(drawn);
         ChargeStream.drawn.Remove(player);
-        drawn = (ChargeStream.Drawn) null;
+        drawn = null;
       }
-      if ((Object) palm == (Object) null || (Object) tip == (Object) null)
+      if (palm == null || tip == null)
         return;
       if (drawn == null)
-        ChargeStream.drawn[player] = drawn = ChargeStream.Make(palm, tip);
-      ChargeStream.Aim(drawn);
+        ChargeStream.drawn[player] = drawn = Make(palm, tip);
+      Aim(drawn);
     }
 
-    private static ChargeStream.Drawn Make(Transform palm, Transform tip)
+    private static Drawn Make(Transform palm, Transform tip)
     {
-      GameObject target = LocalEffects.LocalEffect.Attach(CasterFx.Prepared("ee_fx_charge_stream"), palm, palm.position, true, 1f);
-      if ((Object) target != (Object) null)
-        ChargeOrb.ScaleWithParent(target);
-      return new ChargeStream.Drawn()
+      GameObject stream = LocalEffects.LocalEffect.Attach(CasterFx.Prepared(CasterFx.ChargeStream), palm, palm.position, true, 1f);
+      if (stream != null)
+        ChargeOrb.ScaleWithParent(stream);
+      return new Drawn()
       {
         Palm = palm,
         Tip = tip,
-        Stream = target
+        Stream = stream
       };
     }
 
-    private static void Aim(ChargeStream.Drawn now)
+    private static void Aim(Drawn now)
     {
-      if ((Object) now.Stream == (Object) null)
+      if (now.Stream == null)
         return;
-      Vector3 pointStart = now.Palm.position + now.Palm.rotation * ChargeStream.PalmOffset;
-      Vector3 vector3 = now.Tip.position - pointStart;
-      float magnitude = vector3.magnitude;
+      Vector3 pointStart = now.Palm.position + now.Palm.rotation * PalmOffset;
+      Vector3 direction = now.Tip.position - pointStart;
+      float magnitude = direction.magnitude;
       // Skips a near-zero length, where LookRotation would get a zero direction.
-      if ((double) magnitude < 0.00999999977648258)
+      if (magnitude < Shortest)
         return;
       Transform transform = now.Stream.transform;
       transform.position = pointStart;
-      transform.rotation = Quaternion.LookRotation(vector3 / magnitude);
+      transform.rotation = Quaternion.LookRotation(direction / magnitude);
       Vector3 lossyScale = now.Palm.lossyScale;
       // Divides out the palm's world scale so the beam keeps unit width. Its z length equals the
       // palm-to-tip distance in world units.
       transform.localScale = new Vector3(1f / Mathf.Max(lossyScale.x, 0.01f), 1f / Mathf.Max(lossyScale.y, 0.01f), magnitude / Mathf.Max(lossyScale.z, 0.01f));
     }
 
-    private static void Remove(ChargeStream.Drawn now)
+    private static void Remove(Drawn now)
     {
-      if (!((Object) now.Stream != (Object) null))
+      if (now.Stream == null)
         return;
-      Object.Destroy((Object) now.Stream);
+      Object.Destroy(now.Stream);
     }
 
     /// <summary>
@@ -91,16 +89,16 @@ namespace EliteEquipment.Casters
     /// </summary>
     private static void Sweep()
     {
-      ChargeStream.gone.Clear();
-      foreach (KeyValuePair<Player, ChargeStream.Drawn> keyValuePair in ChargeStream.drawn)
+      gone.Clear();
+      foreach (KeyValuePair<Player, Drawn> pair in drawn)
       {
-        if ((Object) keyValuePair.Key == (Object) null || (Object) keyValuePair.Value.Palm == (Object) null)
-          ChargeStream.gone.Add(keyValuePair.Key);
+        if (pair.Key == null || pair.Value.Palm == null)
+          gone.Add(pair.Key);
       }
-      foreach (Player key in ChargeStream.gone)
+      foreach (Player key in gone)
       {
-        ChargeStream.Remove(ChargeStream.drawn[key]);
-        ChargeStream.drawn.Remove(key);
+        Remove(drawn[key]);
+        drawn.Remove(key);
       }
     }
 

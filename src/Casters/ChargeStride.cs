@@ -13,7 +13,7 @@ namespace EliteEquipment.Casters
     [HarmonyPostfix]
     private static void Postfix(Humanoid __instance, ref float __result)
     {
-      if (!WindUp.Charging || (Object) __instance != (Object) Player.m_localPlayer)
+      if (!WindUp.Charging || __instance != Player.m_localPlayer)
         return;
       ItemDrop.ItemData wand = CasterGearWorn.Wand(__instance);
       if (wand == null)

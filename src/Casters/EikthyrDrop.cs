@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 namespace EliteEquipment.Casters
@@ -12,19 +11,19 @@ namespace EliteEquipment.Casters
 
     public static void Refresh(ZNetScene scene)
     {
-      if ((UnityEngine.Object) scene == (UnityEngine.Object) null)
+      if (scene == null)
         return;
       GameObject item = scene.GetPrefab(Spells.Swiftness.Item);
       CharacterDrop characterDrop = scene.GetPrefab(Boss)?.GetComponent<CharacterDrop>();
-      if ((UnityEngine.Object) item == (UnityEngine.Object) null || (UnityEngine.Object) characterDrop == (UnityEngine.Object) null)
+      if (item == null || characterDrop == null)
       {
-        Plugin.Log.LogWarning((object) ("EliteEquipment: Eikthyr drops no " + Spells.Swiftness.Item + " (boss or item missing)"));
+        Plugin.Log.LogWarning("EliteEquipment: Eikthyr drops no " + Spells.Swiftness.Item + " (boss or item missing)");
       }
       else
       {
         // Existing entries are removed first, so refreshing never duplicates the drop and turning
         // the setting off removes it.
-        characterDrop.m_drops.RemoveAll((Predicate<CharacterDrop.Drop>) (d => (UnityEngine.Object) d.m_prefab == (UnityEngine.Object) item));
+        characterDrop.m_drops.RemoveAll(d => d.m_prefab == item);
         if (!CastersSettings.On)
           return;
         characterDrop.m_drops.Add(new CharacterDrop.Drop()

@@ -14,9 +14,9 @@ namespace EliteEquipment.Casters
     /// </summary>
     public static GameObject Build(FoodPiece food, GameObject dish)
     {
-      GameObject gameObject = BundlePrefabs.PrefabBench.Copy(dish, food.Prefab);
-      FoodItems.Look(gameObject, CasterBundles.Prefab(food.Bundle, food.Asset));
-      ItemDrop.ItemData.SharedData shared = gameObject.GetComponent<ItemDrop>().m_itemData.m_shared;
+      GameObject item = BundlePrefabs.PrefabBench.Copy(dish, food.Prefab);
+      Look(item, CasterBundles.Prefab(food.Bundle, food.Asset));
+      ItemDrop.ItemData.SharedData shared = item.GetComponent<ItemDrop>().m_itemData.m_shared;
       shared.m_name = food.Token;
       shared.m_description = food.DescriptionToken;
       // Zero variants stops the copied dish from offering its own texture variants.
@@ -27,34 +27,34 @@ namespace EliteEquipment.Casters
       shared.m_foodEitr = food.Eitr;
       shared.m_foodBurnTime = food.Seconds;
       shared.m_foodRegen = food.Regen;
-      return gameObject;
+      return item;
     }
 
     private static void Look(GameObject item, GameObject model)
     {
       // The dish's steam child is removed so the new model does not appear steaming.
-      Transform child1 = item.transform.Find("fx_FoodSteam_Small");
-      if ((UnityEngine.Object) child1 != (UnityEngine.Object) null)
-        UnityEngine.Object.DestroyImmediate((UnityEngine.Object) child1.gameObject);
-      Transform transform = item.transform.Find("attach");
-      if ((UnityEngine.Object) transform == (UnityEngine.Object) null || (UnityEngine.Object) model == (UnityEngine.Object) null)
+      Transform steam = item.transform.Find(Steam);
+      if (steam != null)
+        Object.DestroyImmediate(steam.gameObject);
+      Transform holder = item.transform.Find(Holder);
+      if (holder == null || model == null)
       {
-        Plugin.Log.LogWarning((object) ("EliteEquipment: " + item.name + " keeps the game dish's look (no workshop model)"));
+        Plugin.Log.LogWarning("EliteEquipment: " + item.name + " keeps the game dish's look (no workshop model)");
       }
       else
       {
         // The material is borrowed before Strip, because Strip deletes the holder's renderers it
         // comes from.
-        Material material = BundlePrefabs.GameMaterials.Borrow(item, "attach", false);
-        FoodItems.Strip(transform);
-        GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(model, transform, false);
-        gameObject.name = "model";
-        FoodItems.Dress(gameObject, material, transform.gameObject.layer);
+        Material material = BundlePrefabs.GameMaterials.Borrow(item, Holder, false);
+        Strip(holder);
+        GameObject copy = Object.Instantiate<GameObject>(model, holder, false);
+        copy.name = "model";
+        Dress(copy, material, holder.gameObject.layer);
         // A collider is added only if the item has none, so it can still rest on the ground and be
         // picked up.
         if (item.GetComponentsInChildren<Collider>(true).Length != 0)
           return;
-        FoodItems.Collide(transform, BundlePrefabs.ModelBounds.In(gameObject, transform));
+        Collide(holder, BundlePrefabs.ModelBounds.In(copy, holder));
       }
     }
 
@@ -64,11 +64,11 @@ namespace EliteEquipment.Casters
     private static void Strip(Transform holder)
     {
       for (int index = holder.childCount - 1; index >= 0; --index)
-        UnityEngine.Object.DestroyImmediate((UnityEngine.Object) holder.GetChild(index).gameObject);
+        Object.DestroyImmediate(holder.GetChild(index).gameObject);
       foreach (Component component in holder.GetComponents<Component>())
       {
         if (component is Renderer || component is MeshFilter || component is Collider || component is LODGroup)
-          UnityEngine.Object.DestroyImmediate((UnityEngine.Object) component);
+          Object.DestroyImmediate(component);
       }
       // Scale is reset so the new model is not stretched by the dish's holder scale.
       holder.localScale = Vector3.one;
@@ -76,11 +76,11 @@ namespace EliteEquipment.Casters
 
     private static void Dress(GameObject model, Material game, int layer)
     {
-      foreach (Renderer componentsInChild in model.GetComponentsInChildren<Renderer>(true))
+      foreach (Renderer renderer in model.GetComponentsInChildren<Renderer>(true))
       {
-        componentsInChild.gameObject.layer = layer;
-        if ((UnityEngine.Object) game != (UnityEngine.Object) null && (UnityEngine.Object) componentsInChild.sharedMaterial != (UnityEngine.Object) null)
-          componentsInChild.sharedMaterial = BundlePrefabs.GameMaterials.Plain(BundlePrefabs.GameMaterials.Dress(game, componentsInChild.sharedMaterial), 0.1f);
+        renderer.gameObject.layer = layer;
+        if (game != null && renderer.sharedMaterial != null)
+          renderer.sharedMaterial = BundlePrefabs.GameMaterials.Plain(BundlePrefabs.GameMaterials.Dress(game, renderer.sharedMaterial), Gloss);
       }
     }
 

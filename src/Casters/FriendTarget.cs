@@ -20,58 +20,58 @@ namespace EliteEquipment.Casters
     public static bool Friendly(Character character, Player caster)
     {
       // The caster counts as friendly here, but Find skips the caster itself.
-      return (Object) character != (Object) null && !character.IsDead() && ((Object) character == (Object) caster || character.IsPlayer() || character.IsTamed());
+      return character != null && !character.IsDead() && (character == caster || character.IsPlayer() || character.IsTamed());
     }
 
     public static Character Find(Player caster, Character current)
     {
-      Transform transform = (Object) GameCamera.instance != (Object) null ? GameCamera.instance.transform : (Transform) null;
-      if ((Object) transform == (Object) null)
-        return (Character) null;
-      Character allyNear = (Character) null;
+      Transform transform = GameCamera.instance != null ? GameCamera.instance.transform : null;
+      if (transform == null)
+        return null;
+      Character allyNear = null;
       // Only scores up to 1, meaning within one cone width of the aim, can win.
-      float num1 = 1f;
-      FriendTarget.near.Clear();
-      Character.GetCharactersInRange(caster.transform.position, 30f, FriendTarget.near);
-      foreach (Character character in FriendTarget.near)
+      float best = 1f;
+      near.Clear();
+      Character.GetCharactersInRange(caster.transform.position, Range, near);
+      foreach (Character character in near)
       {
-        if (!((Object) character == (Object) caster) && FriendTarget.Friendly(character, caster))
+        if (character != caster && Friendly(character, caster))
         {
           // The current target's score is divided by 1.3, so it keeps the pick against a close
           // rival and the mark does not flicker.
-          float num2 = FriendTarget.Score(transform, character) / ((Object) character == (Object) current ? 1.3f : 1f);
-          if ((double) num2 <= (double) num1 && FriendTarget.InSight(transform.position, character.GetCenterPoint()))
+          float score = Score(transform, character) / (character == current ? Keep : 1f);
+          if (score <= best && InSight(transform.position, character.GetCenterPoint()))
           {
             allyNear = character;
-            num1 = num2;
+            best = score;
           }
         }
       }
-      FriendTarget.near.Clear();
+      near.Clear();
       return allyNear;
     }
 
     public static bool StillValid(Character target, Player caster)
     {
       // The 35 m check allows 5 m beyond the 30 m search range before a target drops.
-      return (Object) target != (Object) null && FriendTarget.Friendly(target, caster) && (double) Vector3.Distance(target.transform.position, caster.transform.position) <= 35.0;
+      return target != null && Friendly(target, caster) && Vector3.Distance(target.transform.position, caster.transform.position) <= 35f;
     }
 
     private static float Score(Transform eye, Character character)
     {
       Vector3 to = character.GetCenterPoint() - eye.position;
-      float num = Mathf.Max(to.magnitude, 0.1f);
+      float distance = Mathf.Max(to.magnitude, 0.1f);
       // Angle off aim is divided by the angle a 1.5 m bubble spans at that distance, clamped to
       // 4–30°. At 10 m, atan(0.15) is about 8.5°.
-      return Vector3.Angle(eye.forward, to) / Mathf.Clamp(Mathf.Atan(1.5f / num) * 57.29578f, 4f, 30f);
+      return Vector3.Angle(eye.forward, to) / Mathf.Clamp(Mathf.Atan(Bubble / distance) * Mathf.Rad2Deg, MinCone, MaxCone);
     }
 
     private static bool InSight(Vector3 from, Vector3 to)
     {
       // The mask is looked up once. It is never zero after the lookup.
-      if (FriendTarget.blockMask == 0)
-        FriendTarget.blockMask = LayerMask.GetMask("Default", "static_solid", "terrain", "piece");
-      return !Physics.Linecast(from, to, FriendTarget.blockMask, QueryTriggerInteraction.Ignore);
+      if (blockMask == 0)
+        blockMask = LayerMask.GetMask("Default", "static_solid", "terrain", "piece");
+      return !Physics.Linecast(from, to, blockMask, QueryTriggerInteraction.Ignore);
     }
   }
 }

@@ -23,38 +23,38 @@ namespace EliteEquipment.Casters
       healFlight.target = target;
       healFlight.land = land;
       healFlight.started = Time.time;
-      LocalEffects.LocalEffect.Attach(CasterFx.Prepared("ee_fx_mendbolt"), gameObject.transform, from, true, 1f);
+      LocalEffects.LocalEffect.Attach(CasterFx.Prepared(CasterFx.MendBolt), gameObject.transform, from, true, 1f);
     }
 
     private void Update()
     {
       // It lands early after 3 seconds or when the target is lost. The action then gets null for a
       // dead or destroyed target.
-      if ((UnityEngine.Object) this.target == (UnityEngine.Object) null || this.target.IsDead() || ((double) Time.time - (double) this.started > 3.0))
+      if (target == null || target.IsDead() || Time.time - started > MaxSeconds)
       {
-        this.Land(!((UnityEngine.Object) this.target != (UnityEngine.Object) null) || this.target.IsDead() ? (Character) null : this.target);
+        Land(target == null || target.IsDead() ? null : target);
       }
       else
       {
-        Vector3 centerPoint = this.target.GetCenterPoint();
-        this.transform.position = Vector3.MoveTowards(this.transform.position, centerPoint, 25f * Time.deltaTime);
+        Vector3 centerPoint = target.GetCenterPoint();
+        transform.position = Vector3.MoveTowards(transform.position, centerPoint, Speed * Time.deltaTime);
         // 0.09 is 0.3 squared, the arrival radius.
-        if ((double) (centerPoint - this.transform.position).sqrMagnitude > 0.0900000035762787)
+        if ((centerPoint - transform.position).sqrMagnitude > 0.09f)
           return;
-        this.Land(this.target);
+        Land(target);
       }
     }
 
     private void Land(Character at)
     {
-      Action<Character> callback = this.land;
+      Action<Character> callback = land;
       // The action is cleared before calling, so the landing runs at most once even if Update
       // fires again.
-      this.land = (Action<Character>) null;
-      UnityEngine.Object.Destroy((UnityEngine.Object) this.gameObject);
+      land = null;
+      UnityEngine.Object.Destroy(gameObject);
       if (callback == null)
         return;
-      CasterSafe.Run("heal landing", (Action) (() => callback(at)));
+      CasterSafe.Run("heal landing", () => callback(at));
     }
   }
 }

@@ -1,5 +1,3 @@
-using UnityEngine;
-
 namespace EliteEquipment.Casters
 {
   /// <summary>
@@ -13,20 +11,20 @@ namespace EliteEquipment.Casters
     {
       if (wand == null)
         return 0.0f;
-      float num1 = HealPower.Base(wand) + (CasterGearWorn.HoldsFocus(caster) ? 3f : 0.0f);
-      float num2 = (Object) caster != (Object) null ? ((Character) caster).GetSkillFactor(Skills.SkillType.BloodMagic) : 0.0f;
-      return num1 * (1f + 0.5f * num2);
+      float power = Base(wand) + (CasterGearWorn.HoldsFocus(caster) ? CasterGear.FocusHealPower : 0.0f);
+      float skill = caster != null ? caster.GetSkillFactor(Skills.SkillType.BloodMagic) : 0.0f;
+      return power * (1f + SkillBonus * skill);
     }
 
     public static float Base(ItemDrop.ItemData wand)
     {
-      return HealPower.Base(wand, wand.m_quality);
+      return Base(wand, wand.m_quality);
     }
 
     public static float Base(ItemDrop.ItemData wand, int quality)
     {
       // Each quality level above 1 adds 1.5. Quality 3 adds 3 to the piece's heal power.
-      return (CasterGearWorn.WandPiece(wand) != null ? CasterGearWorn.WandPiece(wand).HealPower : 0.0f) + 1.5f * (float) (quality - 1);
+      return (CasterGearWorn.WandPiece(wand) != null ? CasterGearWorn.WandPiece(wand).HealPower : 0.0f) + CasterGear.HealPowerPerQuality * (quality - 1);
     }
   }
 }

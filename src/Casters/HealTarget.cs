@@ -21,17 +21,17 @@ namespace EliteEquipment.Casters
 
     public static void Tick()
     {
-      if ((double) Time.time < (double) HealTarget.next)
+      if (Time.time < next)
         return;
-      HealTarget.next = Time.time + 0.1f;
+      next = Time.time + Every;
       Player localPlayer = Player.m_localPlayer;
-      HealTarget.Current = HealTarget.Healing(localPlayer) ? FriendTarget.Find(localPlayer, HealTarget.Current) : (Character) null;
-      HealTarget.Mark(HealTarget.Current);
+      Current = Healing(localPlayer) ? FriendTarget.Find(localPlayer, Current) : null;
+      Mark(Current);
     }
 
     private static bool Healing(Player player)
     {
-      ItemDrop.ItemData wand = CastersSettings.On && (Object) player != (Object) null && !player.IsDead() ? CasterGearWorn.Wand(player) : (ItemDrop.ItemData) null;
+      ItemDrop.ItemData wand = CastersSettings.On && player != null && !player.IsDead() ? CasterGearWorn.Wand(player) : null;
       return wand != null && !InventoryGui.IsVisible() && Loadout.Holds(player, wand, SpellKind.Heal);
     }
 
@@ -39,21 +39,21 @@ namespace EliteEquipment.Casters
     {
       // Nothing changes when the target is the same and its marker still exists. A destroyed
       // marker is recreated.
-      if ((Object) target == (Object) HealTarget.marked && ((Object) target == (Object) null || (Object) HealTarget.marker != (Object) null))
+      if (target == marked && (target == null || marker != null))
         return;
-      if ((Object) HealTarget.marker != (Object) null)
-        Object.Destroy((Object) HealTarget.marker);
-      HealTarget.marker = (GameObject) null;
-      HealTarget.marked = target;
-      if (!((Object) target != (Object) null))
+      if (marker != null)
+        Object.Destroy(marker);
+      marker = null;
+      marked = target;
+      if (target == null)
         return;
-      HealTarget.marker = LocalEffects.LocalEffect.AttachScaled(CasterFx.Prepared("ee_fx_heal_target"), target.transform, target.transform.position, true, HealTarget.Size(target), 1f);
+      marker = LocalEffects.LocalEffect.AttachScaled(CasterFx.Prepared(CasterFx.HealMarker), target.transform, target.transform.position, true, Size(target), 1f);
     }
 
     private static float Size(Character target)
     {
       // The ring scales to the larger of height / 1.8 and radius / 0.4, always within 0.6–2.5.
-      return Mathf.Clamp(Mathf.Max(Mathf.Clamp(target.GetHeight() / 1.8f, 0.6f, 2.5f), target.GetRadius() / 0.4f), 0.6f, 2.5f);
+      return Mathf.Clamp(Mathf.Max(Mathf.Clamp(target.GetHeight() / PlayerHeight, Smallest, Largest), target.GetRadius() / RingRadius), Smallest, Largest);
     }
   }
 }

@@ -11,7 +11,7 @@ namespace EliteEquipment.Casters
     /// <summary>
     /// These children of the game item's holder survive the model swap.
     /// </summary>
-    private static readonly string[] Keep = new string[2]
+    private static readonly string[] Keep = new string[]
     {
       "UpgraderGlow",
       "equiped"
@@ -24,33 +24,33 @@ namespace EliteEquipment.Casters
 
     public static void Wear(GameObject item, GameObject game, GameObject model, Quaternion hold)
     {
-      Transform holder1 = item.transform.Find("attach");
-      if ((Object) holder1 == (Object) null || (Object) model == (Object) null)
+      Transform holder = item.transform.Find(Holder);
+      if (holder == null || model == null)
       {
-        Plugin.Log.LogWarning((object) ("EliteEquipment: " + item.name + " keeps the " + game.name + " look (no attach or no workshop model)"));
+        Plugin.Log.LogWarning("EliteEquipment: " + item.name + " keeps the " + game.name + " look (no attach or no workshop model)");
       }
       else
       {
-        HeldModel.Clear(holder1);
-        GameObject target = Object.Instantiate<GameObject>(model, holder1, false);
-        target.name = "model";
-        foreach (Collider componentsInChild in target.GetComponentsInChildren<Collider>(true))
-          Object.DestroyImmediate((Object) componentsInChild);
-        foreach (Transform componentsInChild in target.GetComponentsInChildren<Transform>(true))
-          componentsInChild.gameObject.layer = holder1.gameObject.layer;
-        HeldModel.Dress(target, BundlePrefabs.GameMaterials.Borrow(game, "attach", false));
-        HeldModel.Place(target.transform, hold, item.name);
+        Clear(holder);
+        GameObject copy = Object.Instantiate<GameObject>(model, holder, false);
+        copy.name = "model";
+        foreach (Collider collider in copy.GetComponentsInChildren<Collider>(true))
+          Object.DestroyImmediate(collider);
+        foreach (Transform part in copy.GetComponentsInChildren<Transform>(true))
+          part.gameObject.layer = holder.gameObject.layer;
+        Dress(copy, BundlePrefabs.GameMaterials.Borrow(game, Holder, false));
+        Place(copy.transform, hold, item.name);
         // Bounds are taken after Place, so the collider and glow fit the final pose.
-        Bounds holder2 = BundlePrefabs.ModelBounds.In(target, holder1);
-        HeldModel.Collide(holder1, holder2);
-        HeldModel.Glow(holder1, holder2);
+        Bounds bounds = BundlePrefabs.ModelBounds.In(copy, holder);
+        Collide(holder, bounds);
+        Glow(holder, bounds);
       }
     }
 
     public static Transform Tip(Transform attach)
     {
-      Transform transform = (Object) attach != (Object) null ? attach.Find("model") : (Transform) null;
-      return (UnityEngine.Object) transform != (UnityEngine.Object) null ? BundlePrefabs.GameMaterials.Find(transform, "tip") : (Transform) null;
+      Transform model = attach != null ? attach.Find("model") : null;
+      return model != null ? BundlePrefabs.GameMaterials.Find(model, "tip") : null;
     }
 
     private static void Clear(Transform holder)
@@ -58,27 +58,26 @@ namespace EliteEquipment.Casters
       for (int index = holder.childCount - 1; index >= 0; --index)
       {
         Transform child = holder.GetChild(index);
-        if (System.Array.IndexOf<string>(HeldModel.Keep, child.name) < 0)
-          Object.DestroyImmediate((Object) child.gameObject);
+        if (System.Array.IndexOf(Keep, child.name) < 0)
+          Object.DestroyImmediate(child.gameObject);
       }
     }
 
     private static void Dress(GameObject model, Material game)
     {
-      Dictionary<Material, Material> dictionary = new Dictionary<Material, Material>();
-      foreach (Renderer componentsInChild in model.GetComponentsInChildren<Renderer>(true))
+      Dictionary<Material, Material> dressed = new Dictionary<Material, Material>();
+      foreach (Renderer renderer in model.GetComponentsInChildren<Renderer>(true))
       {
-        Material sharedMaterial1 = componentsInChild.sharedMaterial;
-        if (!((UnityEngine.Object) sharedMaterial1 == (UnityEngine.Object) null))
+        Material placeholder = renderer.sharedMaterial;
+        if (placeholder != null)
         {
-          Material sharedMaterial2;
-          if (!dictionary.TryGetValue(sharedMaterial1, out sharedMaterial2))
+          if (!dressed.TryGetValue(placeholder, out Material look))
           {
             // Each source material is converted once and shared by every renderer that used it.
-            sharedMaterial2 = HeldModel.Look(componentsInChild, sharedMaterial1, game);
-            dictionary[sharedMaterial1] = sharedMaterial2;
+            look = Look(renderer, placeholder, game);
+            dressed[placeholder] = look;
           }
-          componentsInChild.sharedMaterial = sharedMaterial2;
+          renderer.sharedMaterial = look;
         }
       }
     }
@@ -87,25 +86,25 @@ namespace EliteEquipment.Casters
     {
       // Renderers named "glow", or any when no game material is found, keep their own material
       // with emission turned on.
-      if (renderer.name.StartsWith("glow") || (UnityEngine.Object) game == (UnityEngine.Object) null)
+      if (renderer.name.StartsWith("glow") || game == null)
       {
         Material material = new Material(placeholder);
         material.EnableKeyword("_EMISSION");
         return material;
       }
-      return BundlePrefabs.GameMaterials.Plain(BundlePrefabs.GameMaterials.Dress(game, placeholder), 0.1f);
+      return BundlePrefabs.GameMaterials.Plain(BundlePrefabs.GameMaterials.Dress(game, placeholder), Gloss);
     }
 
     private static void Place(Transform model, Quaternion hold, string name)
     {
       model.localRotation = hold;
       model.localScale = Vector3.one;
-      Transform transform = model.Find("grip");
-      if ((UnityEngine.Object) transform == (UnityEngine.Object) null)
-        Plugin.Log.LogWarning((object) ("EliteEquipment: " + name + "'s model has no grip point; it is held by its origin"));
+      Transform grip = model.Find(Grip);
+      if (grip == null)
+        Plugin.Log.LogWarning("EliteEquipment: " + name + "'s model has no grip point; it is held by its origin");
       // Offsets the model by the rotated grip position so the grip, not the origin, sits at the
       // holder.
-      model.localPosition = (UnityEngine.Object) transform != (UnityEngine.Object) null ? -(hold * transform.localPosition) : Vector3.zero;
+      model.localPosition = grip != null ? -(hold * grip.localPosition) : Vector3.zero;
     }
 
     private static void Collide(Transform holder, Bounds bounds)
@@ -121,12 +120,12 @@ namespace EliteEquipment.Casters
     private static void Glow(Transform holder, Bounds bounds)
     {
       // The upgrade glow particles are refit to the new model's bounds.
-      Transform transform = holder.Find("UpgraderGlow");
-      if ((UnityEngine.Object) transform == (UnityEngine.Object) null)
+      Transform glow = holder.Find("UpgraderGlow");
+      if (glow == null)
         return;
-      foreach (ParticleSystem componentsInChild in transform.GetComponentsInChildren<ParticleSystem>(true))
+      foreach (ParticleSystem particles in glow.GetComponentsInChildren<ParticleSystem>(true))
       {
-        ParticleSystem.ShapeModule shape = componentsInChild.shape;
+        ParticleSystem.ShapeModule shape = particles.shape;
         shape.shapeType = ParticleSystemShapeType.Box;
         shape.position = bounds.center;
         shape.rotation = Vector3.zero;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using UnityEngine;
 
 namespace EliteEquipment.Casters
 {
@@ -13,44 +12,43 @@ namespace EliteEquipment.Casters
     public static bool Knows(Player player, Spell spell)
     {
       // Spells known by all need no saved entry and work even with a null player.
-      return spell != null && (spell.KnownByAll || (Object) player != (Object) null && KnownSpells.Saved(player).Contains(spell.Key));
+      return spell != null && (spell.KnownByAll || player != null && Saved(player).Contains(spell.Key));
     }
 
     public static List<Spell> Of(Player player)
     {
-      List<Spell> spellList = new List<Spell>();
+      List<Spell> known = new List<Spell>();
       foreach (Spell spell in Spells.All)
       {
-        if (KnownSpells.Knows(player, spell))
-          spellList.Add(spell);
+        if (Knows(player, spell))
+          known.Add(spell);
       }
-      return spellList;
+      return known;
     }
 
     public static bool Learn(Player player, Spell spell)
     {
-      if ((Object) player == (Object) null || KnownSpells.Knows(player, spell))
+      if (player == null || Knows(player, spell))
         return false;
-      List<string> stringList = KnownSpells.Saved(player);
-      stringList.Add(spell.Key);
-      player.m_customData["EliteEquipment.spells"] = string.Join(",", (IEnumerable<string>) stringList);
+      List<string> keys = Saved(player);
+      keys.Add(spell.Key);
+      player.m_customData[Key] = string.Join(",", keys);
       return true;
     }
 
     private static List<string> Saved(Player player)
     {
-      List<string> stringList = new List<string>();
-      string str;
-      if (player.m_customData.TryGetValue("EliteEquipment.spells", out str) && !string.IsNullOrEmpty(str))
+      List<string> keys = new List<string>();
+      if (player.m_customData.TryGetValue(Key, out string saved) && !string.IsNullOrEmpty(saved))
       {
-        foreach (string a in str.Split(','))
+        foreach (string key in saved.Split(','))
         {
           // Empty pieces, for example from doubled commas, are skipped.
-          if (a.Length > 0)
-            stringList.Add(a);
+          if (key.Length > 0)
+            keys.Add(key);
         }
       }
-      return stringList;
+      return keys;
     }
   }
 }

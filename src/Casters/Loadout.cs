@@ -11,42 +11,41 @@ namespace EliteEquipment.Casters
 
     public static string[] Read(ItemDrop.ItemData wand)
     {
-      string[] strArray = new string[2];
-      string saved;
+      string[] keys = new string[Slots];
       // A wand with no saved loadout starts with "mend" in slot 0 and slot 1 empty.
-      string[] strArray2 = (wand.m_customData.TryGetValue("EliteEquipment.loadout", out saved) ? saved : "mend").Split(',');
-      for (int index = 0; index < 2; ++index)
-        strArray[index] = index < strArray2.Length ? strArray2[index] : "";
-      return strArray;
+      string[] saved = (wand.m_customData.TryGetValue(SlotsKey, out string joined) ? joined : Spells.MendKey).Split(',');
+      for (int index = 0; index < Slots; ++index)
+        keys[index] = index < saved.Length ? saved[index] : "";
+      return keys;
     }
 
     public static void Set(ItemDrop.ItemData wand, int slot, Spell spell)
     {
-      string[] strArray = Loadout.Read(wand);
-      for (int index = 0; index < 2; ++index)
+      string[] keys = Read(wand);
+      for (int index = 0; index < Slots; ++index)
       {
         // A spell is held in one slot at most. Any other slot holding it is cleared first.
-        if (spell != null && strArray[index] == spell.Key)
-          strArray[index] = "";
+        if (spell != null && keys[index] == spell.Key)
+          keys[index] = "";
       }
-      strArray[slot] = spell != null ? spell.Key : "";
-      wand.m_customData["EliteEquipment.loadout"] = string.Join(",", strArray);
+      keys[slot] = spell != null ? spell.Key : "";
+      wand.m_customData[SlotsKey] = string.Join(",", keys);
     }
 
     public static Spell In(Player player, ItemDrop.ItemData wand, int slot)
     {
-      if (slot < 0 || slot >= 2)
-        return (Spell) null;
-      Spell key = Spells.Find(Loadout.Read(wand)[slot]);
+      if (slot < 0 || slot >= Slots)
+        return null;
+      Spell spell = Spells.Find(Read(wand)[slot]);
       // A slot holding an unknown or unlearned spell reads as empty.
-      return !KnownSpells.Knows(player, key) ? (Spell) null : key;
+      return !KnownSpells.Knows(player, spell) ? null : spell;
     }
 
     public static bool Holds(Player player, ItemDrop.ItemData wand, SpellKind kind)
     {
-      for (int slot = 0; slot < 2; ++slot)
+      for (int slot = 0; slot < Slots; ++slot)
       {
-        Spell spell = Loadout.In(player, wand, slot);
+        Spell spell = In(player, wand, slot);
         if (spell != null && spell.Kind == kind)
           return true;
       }

@@ -11,28 +11,28 @@ namespace EliteEquipment.Casters
 
     public static void Send(Vector3 position, float range, bool includeSelf, string method, params object[] parameters)
     {
-      ZRoutedRpc instance1 = ZRoutedRpc.instance;
-      if (instance1 == null)
+      ZRoutedRpc rpc = ZRoutedRpc.instance;
+      if (rpc == null)
         return;
       long uid = ZNet.GetUID();
       if (includeSelf)
-        instance1.InvokeRoutedRPC(uid, method, parameters);
-      if ((Object) ZNet.instance == (Object) null || ZDOMan.instance == null)
+        rpc.InvokeRoutedRPC(uid, method, parameters);
+      if (ZNet.instance == null || ZDOMan.instance == null)
         return;
-      float num = (range + 20f) * (range + 20f);
+      float reach = (range + Margin) * (range + Margin);
       foreach (ZNet.PlayerInfo player in ZNet.instance.GetPlayerList())
       {
-        long long1 = NearbyCast.PeerNear(player.m_characterID, position, num);
+        long peer = PeerNear(player.m_characterID, position, reach);
         // Skips an owner of zero and the local peer, so includeSelf alone decides whether the
         // sender gets the call.
-        if (long1 != 0L && long1 != uid)
-          instance1.InvokeRoutedRPC(long1, method, parameters);
+        if (peer != 0L && peer != uid)
+          rpc.InvokeRoutedRPC(peer, method, parameters);
       }
     }
 
     private static long PeerNear(ZDOID character, Vector3 position, float reach)
     {
-      ZDO zdo = character.IsNone() ? (ZDO) null : ZDOMan.instance.GetZDO(character);
+      ZDO zdo = character.IsNone() ? null : ZDOMan.instance.GetZDO(character);
       // Uses the character ZDO's owner as the peer to send to. A missing ZDO yields 0.
       return zdo == null || !((zdo.GetPosition() - position).sqrMagnitude <= reach) ? 0L : zdo.GetOwner();
     }

@@ -9,7 +9,7 @@ public static class SpellBar
 {
   private const float Below = -78f;
 
-  private static readonly GameObject[] slots = new GameObject[2];
+  private static readonly GameObject[] slots = new GameObject[Loadout.Slots];
   private static RectTransform bar;
   private static ItemDrop.ItemData shownWand;
   private static string shownLoadout;
@@ -35,8 +35,8 @@ public static class SpellBar
 
   private static bool Changed(Player player, ItemDrop.ItemData wand)
   {
-    wand.m_customData.TryGetValue("EliteEquipment.loadout", out string loadout);
-    string known = player.m_customData.TryGetValue("EliteEquipment.spells", out string list) ? list : "";
+    wand.m_customData.TryGetValue(Loadout.SlotsKey, out string loadout);
+    string known = player.m_customData.TryGetValue(KnownSpells.Key, out string list) ? list : "";
     // Redraws only when wand, loadout, known list or language changed, as each tick would
     // otherwise rebuild sprites and text.
     if (wand == shownWand && loadout == shownLoadout && known == shownKnown && Translations.Lang.Version == shownWords) return false;
@@ -47,7 +47,7 @@ public static class SpellBar
 
   private static void Refresh(Player player, ItemDrop.ItemData wand)
   {
-    for (int i = 0; i < 2; i++)
+    for (int i = 0; i < Loadout.Slots; i++)
     {
       if (slots[i] == null) continue;
       Show(slots[i], Loadout.In(player, wand, i), player);
@@ -63,7 +63,7 @@ public static class SpellBar
     {
       icon.gameObject.SetActive(spell != null);
       // Every spell icon is read from the Meadows spell bundle, whatever the set.
-      icon.sprite = spell != null ? CasterBundles.Sprite("ee_spells_meadows", spell.Icon) : null;
+      icon.sprite = spell != null ? CasterBundles.Sprite(CasterBundles.Spells, spell.Icon) : null;
     }
 
     TMP_Text amount = slot.transform.Find("amount")?.GetComponent<TMP_Text>();
@@ -88,7 +88,7 @@ public static class SpellBar
     // Places the bar 78 units below the hotbar's own origin.
     bar.localPosition = new Vector3(0f, Below, 0f);
 
-    for (int i = 0; i < 2; i++) slots[i] = Slot(hotbar, i);
+    for (int i = 0; i < Loadout.Slots; i++) slots[i] = Slot(hotbar, i);
     return true;
   }
 

@@ -70,8 +70,8 @@ public static class Spellbook
 
   private static bool Changed(Player player, ItemDrop.ItemData wand)
   {
-    wand.m_customData.TryGetValue("EliteEquipment.loadout", out string loadout);
-    string known = player.m_customData.TryGetValue("EliteEquipment.spells", out string list) ? list : "";
+    wand.m_customData.TryGetValue(Loadout.SlotsKey, out string loadout);
+    string known = player.m_customData.TryGetValue(KnownSpells.Key, out string list) ? list : "";
     // Dirty overrides the checks so user picks redraw even when nothing else moved.
     if (!dirty && wand == shownWand && loadout == shownLoadout && known == shownKnown && Translations.Lang.Version == shownWords) return false;
 
@@ -83,7 +83,7 @@ public static class Spellbook
 
   private static void Refresh(Player player, ItemDrop.ItemData wand)
   {
-    for (int i = 0; i < 2; i++)
+    for (int i = 0; i < Loadout.Slots; i++)
     {
       ShowSlot(SpellbookUi.Slots[i], Loadout.In(player, wand, i), i == editing);
     }
@@ -106,7 +106,7 @@ public static class Spellbook
     if (icon != null)
     {
       icon.gameObject.SetActive(spell != null);
-      icon.sprite = spell != null ? CasterBundles.Sprite("ee_spells_meadows", spell.Icon) : null;
+      icon.sprite = spell != null ? CasterBundles.Sprite(CasterBundles.Spells, spell.Icon) : null;
     }
     slot.transform.Find("selected")?.gameObject.SetActive(picked);
   }
@@ -114,7 +114,7 @@ public static class Spellbook
   private static void ShowRow(GameObject row, Spell spell, bool inPicked, Player player)
   {
     Image icon = row.transform.Find("icon")?.GetComponent<Image>();
-    if (icon != null) icon.sprite = CasterBundles.Sprite("ee_spells_meadows", spell.Icon);
+    if (icon != null) icon.sprite = CasterBundles.Sprite(CasterBundles.Spells, spell.Icon);
 
     TMP_Text name = row.transform.Find("name")?.GetComponent<TMP_Text>();
     if (name != null)

@@ -31,7 +31,7 @@ public static class SpellbookUi
     /// <summary>
     /// The two prepared-spell slots, one for each index that pickSlot receives.
     /// </summary>
-    public static readonly GameObject[] Slots = new GameObject[2];
+    public static readonly GameObject[] Slots = new GameObject[Loadout.Slots];
     public static readonly List<GameObject> Rows = new();
 
     /// <summary>
@@ -170,7 +170,7 @@ public static class SpellbookUi
 
         // This must run before the "known" label and the rows, because everything is placed at
         // fixed heights under the slots.
-        for (var slot = 0; slot < 2; slot++)
+        for (var slot = 0; slot < Loadout.Slots; slot++)
         {
             Slots[slot] = Slot(hotbar, slot, pickSlot);
         }
