@@ -12,14 +12,14 @@ namespace EliteEquipment.Casters
         {
             // Only the owner sends, so one hit gives one flash. A prefix match also catches
             // instances named with "(Clone)".
-            if (!__instance.name.StartsWith("EE_WandBolt") ||
+            if (!__instance.name.StartsWith(WandBolt.Prefab) ||
                 __instance.m_nview == null || !__instance.m_nview.IsOwner())
             {
                 return;
             }
             CasterSafe.Run("bolt hit", delegate
             {
-                CasterFx.Send("ee_fx_bolt_hit", hitPoint, ZDOID.None, null, true);
+                CasterFx.Send(CasterFx.BoltHit, hitPoint, ZDOID.None, null, true);
             });
         }
     }

@@ -96,7 +96,7 @@ namespace EliteEquipment.Casters
             direction.Normalize();
             Vector3 from = player.transform.position;
             Vector3 to = Ground(from + direction * Reach(player, from, direction), from.y);
-            CasterFx.Send("ee_fx_bolt_hit", from + Vector3.up, ZDOID.None, null, true);
+            CasterFx.Send(CasterFx.BoltHit, from + Vector3.up, ZDOID.None, null, true);
             player.transform.position = to;
             if (player.m_body != null)
             {
@@ -105,7 +105,7 @@ namespace EliteEquipment.Casters
                 player.m_body.position = to;
                 player.m_body.linearVelocity = Vector3.zero;
             }
-            CasterFx.Send("ee_fx_bolt_hit", to + Vector3.up, ZDOID.None, null, true);
+            CasterFx.Send(CasterFx.BoltHit, to + Vector3.up, ZDOID.None, null, true);
         }
 
         // How far the body's capsule can travel before it meets something solid.

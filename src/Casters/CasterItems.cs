@@ -88,7 +88,7 @@ namespace EliteEquipment.Casters
         {
             if (boltBuilt || Find(prefabs, WandBolt.GameName) == null) { return; }
             boltBuilt = true;
-            Safe("EE_WandBolt", delegate () { bolt = WandBolt.Build(Need(prefabs, WandBolt.GameName)); });
+            Safe(WandBolt.Prefab, delegate () { bolt = WandBolt.Build(Need(prefabs, WandBolt.GameName)); });
             ArmWands();
         }
 

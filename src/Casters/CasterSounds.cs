@@ -10,11 +10,11 @@ namespace EliteEquipment.Casters
             // empty string and plays no clip.
             switch (effect)
             {
-                case "ee_fx_cast": return "sfx_staffspiritcaller_cast";
-                case "ee_fx_mend": return "sfx_Potion_health_Start";
-                case "ee_fx_chant": return "sfx_Potion_stamina_Start";
-                case "ee_fx_bolt_hit": return "sfx_stafffrostorbs_cast";
-                case "ee_fx_charge_ready": return "sfx_stafffrostorbs_shield_spawn";
+                case CasterFx.Cast: return "sfx_staffspiritcaller_cast";
+                case CasterFx.Mend: return "sfx_Potion_health_Start";
+                case CasterFx.Chant: return "sfx_Potion_stamina_Start";
+                case CasterFx.BoltHit: return "sfx_stafffrostorbs_cast";
+                case CasterFx.ChargeReady: return "sfx_stafffrostorbs_shield_spawn";
                 default: return "";
             }
         }

@@ -60,16 +60,16 @@ namespace EliteEquipment.Casters
             });
             foreach (RobeSet set in RobeSets.All) { Bonus(set); }
             // A short effect that gives 10 stamina up front and ends 0.1 seconds later.
-            SE_Stats Upkeep = Make(HealStaminaName, "", "", null, Instant);
-            Upkeep.m_staminaUpFront = HealStamina;
-            made.Add(Upkeep);
+            SE_Stats upkeep = Make(HealStaminaName, "", "", null, Instant);
+            upkeep.m_staminaUpFront = HealStamina;
+            made.Add(upkeep);
         }
 
         private static void Chant(Spell spell, Action<SE_Stats> stats)
         {
             // Both forms get the same stats and differ only in length: 60 seconds plain, 90 long,
             // named Effect + "_Long".
-            SE_Stats wholeChant = Make(spell.Effect, spell.Token, "", spell.Icon, 60f);
+            SE_Stats wholeChant = Make(spell.Effect, spell.Token, "", spell.Icon, Spell.ChantSeconds);
             SE_Stats refreshed = Make(spell.Effect + LongSuffix, spell.Token, "", spell.Icon, 90f);
             stats(wholeChant);
             stats(refreshed);
@@ -94,7 +94,7 @@ namespace EliteEquipment.Casters
             se.name = name;
             se.m_name = word;
             se.m_tooltip = tooltip;
-            se.m_icon = icon != null ? CasterBundles.Sprite("ee_spells_meadows", icon) : null;
+            se.m_icon = icon != null ? CasterBundles.Sprite(CasterBundles.Spells, icon) : null;
             se.m_ttl = seconds;
             return se;
         }

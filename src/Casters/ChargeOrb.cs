@@ -71,7 +71,7 @@ namespace EliteEquipment.Casters
 
         private static Drawn Make(Transform tip)
         {
-            GameObject effect = LocalEffects.LocalEffect.Attach(CasterFx.Prepared("ee_fx_charge"), tip, tip.position);
+            GameObject effect = LocalEffects.LocalEffect.Attach(CasterFx.Prepared(CasterFx.Charge), tip, tip.position);
             if (effect != null) { ScaleWithParent(effect); }
             return new Drawn { Tip = tip, Orb = effect };
         }
@@ -88,8 +88,8 @@ namespace EliteEquipment.Casters
             // The glow check means the glow and ready sound come once per charge.
             if (charge >= 1f && now.Glow == null)
             {
-                now.Glow = LocalEffects.LocalEffect.Attach(CasterFx.Prepared("ee_fx_charge_full"), now.Tip, now.Tip.position);
-                CasterFx.Here("ee_fx_charge_ready", now.Tip.position);
+                now.Glow = LocalEffects.LocalEffect.Attach(CasterFx.Prepared(CasterFx.ChargeFull), now.Tip, now.Tip.position);
+                CasterFx.Here(CasterFx.ChargeReady, now.Tip.position);
             }
         }
 

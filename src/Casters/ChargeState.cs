@@ -73,7 +73,7 @@ namespace EliteEquipment.Casters
     {
       // Converts a local Time.time stamp to network-time ticks by subtracting how long ago it
       // happened.
-      return ZNet.instance.GetTime().Ticks - (long) ((Time.time - at) * 1E+07f);
+      return ZNet.instance.GetTime().Ticks - (long) ((Time.time - at) * 1e7f);
     }
   }
 }

@@ -26,7 +26,7 @@ namespace EliteEquipment.Casters
       shared.m_blockPowerPerLevel = 1f;
       shared.m_deflectionForce = 5f;
       shared.m_timedBlockBonus = 1.5f;
-      shared.m_eitrRegenModifier = 0.1f;
+      shared.m_eitrRegenModifier = CasterGear.FocusEitrRegen;
       // Zero means the focus never slows movement.
       shared.m_movementModifier = 0.0f;
       shared.m_weight = 0.5f;

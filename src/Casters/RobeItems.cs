@@ -36,7 +36,7 @@ public static class RobeItems
   {
     shared.m_armor = piece.Armour;
     // Upgrades add 2 armour per level, so a Meadows piece at level 3 reads 1 + 2 × 2 = 5.
-    shared.m_armorPerLevel = 2f;
+    shared.m_armorPerLevel = CasterGear.ArmourPerLevel;
     shared.m_weight = 1f;
     shared.m_movementModifier = piece.Movement;
     shared.m_eitrRegenModifier = 0f;

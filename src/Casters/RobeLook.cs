@@ -77,14 +77,14 @@ public static class RobeLook
   }
 
   /// <summary>Dresses every renderer in the skin material and puts it on the item's layer.</summary>
-  private static void Dress(Transform item, Material creature)
+  private static void Dress(Transform item, Material skin)
   {
     foreach (Renderer renderer in item.GetComponentsInChildren<Renderer>(true))
     {
       // Renderers with no material, or no skin found, keep what they have but still move layer.
-      if (creature != null && renderer.sharedMaterial != null)
+      if (skin != null && renderer.sharedMaterial != null)
       {
-        renderer.sharedMaterial = BundlePrefabs.GameMaterials.Plain(BundlePrefabs.GameMaterials.Dress(creature, renderer.sharedMaterial), Gloss);
+        renderer.sharedMaterial = BundlePrefabs.GameMaterials.Plain(BundlePrefabs.GameMaterials.Dress(skin, renderer.sharedMaterial), Gloss);
       }
       renderer.gameObject.layer = item.gameObject.layer;
     }

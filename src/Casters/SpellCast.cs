@@ -112,7 +112,7 @@ public static class SpellCast
 
     private static void Cast(Player caster, ItemDrop.ItemData wand, Spell spell, Vector3 tip)
     {
-        CasterFx.Send("ee_fx_cast", tip, ZDOID.None, spell, true);
+        CasterFx.Send(CasterFx.Cast, tip, ZDOID.None, spell, true);
 
         if (spell.Kind == SpellKind.Heal)
         {
@@ -140,12 +140,12 @@ public static class SpellCast
         if (friend == null)
         {
             Heal(caster, amount, stamina);
-            CasterFx.Send("ee_fx_mend", caster.transform.position, caster.GetZDOID(), spell, true);
+            CasterFx.Send(CasterFx.Mend, caster.transform.position, caster.GetZDOID(), spell, true);
 
             return;
         }
 
-        CasterFx.Send("ee_fx_mendbolt", tip, friend.GetZDOID(), spell, false);
+        CasterFx.Send(CasterFx.MendBolt, tip, friend.GetZDOID(), spell, false);
         // Amount and stamina are decided now; the heal is applied when the bolt lands.
         HealFlight.Launch(tip, friend, landed => Land(landed, amount, stamina));
     }
@@ -183,13 +183,13 @@ public static class SpellCast
         // The Black Forest set picks a status effect named with a "_Long" suffix, such as
         // "EE_SE_Hearthsong_Long".
         var hash = (caster.GetSEMan().HaveStatusEffect(RobeSets.BlackForest.BonusHash)
-            ? $"{spell.Effect}_Long"
+            ? spell.Effect + CasterStatus.LongSuffix
             : spell.Effect).GetStableHashCode();
 
         near.Clear();
         // The radius is 10, taken from the caster. The caster gets the effect too if
         // FriendTarget.Friendly counts the caster.
-        Character.GetCharactersInRange(caster.transform.position, 10f, near);
+        Character.GetCharactersInRange(caster.transform.position, Spell.ChantRange, near);
 
         foreach (var character in near)
         {
@@ -201,7 +201,7 @@ public static class SpellCast
 
         // Emptied again so the shared list does not keep characters alive until the next chant.
         near.Clear();
-        CasterFx.Send("ee_fx_chant", caster.transform.position, ZDOID.None, spell, true);
+        CasterFx.Send(CasterFx.Chant, caster.transform.position, ZDOID.None, spell, true);
     }
 
     /// <summary>Where the bolt starts, which is the model's tip when the wand has one.</summary>

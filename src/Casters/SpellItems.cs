@@ -20,7 +20,7 @@ public static class SpellItems
     {
         var item = BundlePrefabs.PrefabBench.Copy(berries, spell.Item);
 
-        Look(item, CasterBundles.Prefab("ee_spells_meadows", "ee_spell_scroll"));
+        Look(item, CasterBundles.Prefab(CasterBundles.Spells, "ee_spell_scroll"));
 
         var shared = item.GetComponent<ItemDrop>().m_itemData.m_shared;
         shared.m_name = spell.ItemToken;
@@ -28,7 +28,7 @@ public static class SpellItems
 
         // The berry's variants are turned off, so the single icon set below is what shows.
         shared.m_variants = 0;
-        CasterItemLook.Icon(shared, CasterBundles.Sprite("ee_spells_meadows", spell.ItemIcon));
+        CasterItemLook.Icon(shared, CasterBundles.Sprite(CasterBundles.Spells, spell.ItemIcon));
         NoFood(shared);
 
         return item;

@@ -51,7 +51,7 @@ namespace EliteEquipment.Casters
             if (dressed || bolt == null) { return; }
             if (SystemInfo.graphicsDeviceType == UnityEngine.Rendering.GraphicsDeviceType.Null) { return; }
             dressed = true;
-            GameObject source = CasterFx.Prepared("ee_fx_bolt");
+            GameObject source = CasterFx.Prepared(CasterFx.Bolt);
             if (source == null) { return; }
 
             GameObject look = Object.Instantiate(source, bolt.transform, false);

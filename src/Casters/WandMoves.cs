@@ -71,7 +71,7 @@ namespace EliteEquipment.Casters
             GameObject found = id.IsNone() || ZNetScene.instance == null ? null : ZNetScene.instance.FindInstance(id);
             var player = found != null ? found.GetComponent<Player>() : null;
             // Out-of-range segments are dropped before they can index Starts or Ends.
-            if (player == null || segment < 0 || segment > 4) { return; }
+            if (player == null || segment < 0 || segment > ToCharge) { return; }
 
             // A new move replaces the player's previous one.
             moves.RemoveAll(m => m.Player == player);
