@@ -35,7 +35,7 @@ namespace EliteEquipment.Casters
             // Zero when the casters are off, so no worn gear adds eitr.
             if (humanoid == null || !CastersSettings.On) return 0f;
 
-            GearPiece piece = CasterGearWorn.WandPiece(Wand(humanoid));
+            GearPiece piece = WandPiece(Wand(humanoid));
             // The legs are scaled by the boots share and the boots add the remainder; with the
             // split off, the legs count in full and the boots add nothing.
             return (piece != null ? piece.Eitr : 0f) + RobeEitr(humanoid.m_helmetItem) + RobeEitr(humanoid.m_chestItem)

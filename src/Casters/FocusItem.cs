@@ -16,7 +16,7 @@ namespace EliteEquipment.Casters
       HeldModel.Wear(gameObject, shield, CasterBundles.Prefab(focus.Bundle, focus.Asset), HeldModel.OnHand);
       ItemDrop.ItemData.SharedData shared = gameObject.GetComponent<ItemDrop>().m_itemData.m_shared;
       CasterItemLook.Describe(shared, focus);
-      FocusItem.Stats(shared);
+      Stats(shared);
       return gameObject;
     }
 
